@@ -1,0 +1,653 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+
+using System.Windows.Input;
+using System.Windows.Threading;
+using System.Windows.Media.Imaging;
+using Brarania.BusinessLayerLogic.BraraniaWebServices;
+using Brarania.BusinessLayerLogic;
+using System.Windows.Automation;
+using Brarania.BusinessLayerEntities;
+using System.Windows;
+using Welvidor.GlobalEntities;
+using Welvidor.IRTParams;
+namespace Brarania.Application.ViewModels
+{
+    public class HoodViewModel : ViewmodelBase
+    {
+        private HoodService serv;
+        private HoodBuildInfo m_hoodBuildInfo;
+        private Hood mCurrentHood
+        {
+            get;
+            set;
+        }
+        private string oldDeviceHandle;
+        public HoodViewModel()
+        {
+            IErrorHandler e = new ErrorHandler();
+            hoodBuildInfo = new HoodBuildInfo();
+            serv = new HoodService(e);
+            PlaceHoodInCadCommand = new RelayCommand(PlaceHoodInCad, CanExecutePlaceHoodInCadCommand);
+            CancelUpdateCommand = new RelayCommand(CancelUpdate);
+            Image = new BitmapImage(new Uri(InstallationInfo.GetInstance().GetInstallationDirectory() + @"\Resources\noImage.gif"));
+        }
+
+        private bool checkBoxChecked;
+
+
+        public System.Windows.Visibility CancelButtonsVisibility
+        {
+            get
+            {
+                return string.IsNullOrEmpty(OldDeviceHandle) ? Visibility.Collapsed : Visibility.Visible;
+            }
+            private set
+            {
+
+            }
+        }
+
+        public string Logo
+        {
+            get
+            {
+                return InstallationInfo.GetInstance().GetInstallationDirectory() + @"\Resources\brarania_logo.png";
+            }
+        }
+
+        public Hood CurrentHood
+        {
+            get { return mCurrentHood; }
+            set
+            {
+                if (mCurrentHood != value)
+                {
+                    if (mCurrentHood != null && value != null)
+                    {
+
+                        if (mCurrentHood.IsLeftHanded() != value.IsLeftHanded() || mCurrentHood.IsRightHanded() != value.IsRightHanded() || mCurrentHood.IsTShaped() != value.IsTShaped())
+                        {
+                            hoodBuildInfo.Length.SetValue(0, LengthUnits.mm);
+                            hoodBuildInfo.LengthExtra.SetValue(0, LengthUnits.mm);
+                            hoodBuildInfo.Width.SetValue(0, LengthUnits.mm);
+                            hoodBuildInfo.WidthLeft.SetValue(0, LengthUnits.mm);
+                            hoodBuildInfo.WidthRight.SetValue(0, LengthUnits.mm);
+                            hoodBuildInfo.Height.SetValue(0, LengthUnits.mm);
+                        }
+                    }
+                    mCurrentHood = value;
+                    if (mCurrentHood != null)
+                    {
+                        if (mCurrentHood.ProductCode.ToUpper().Contains("-L-LEFT"))
+                        {
+                            HoodWidthRight = decimal.Zero;
+                        }
+                        if (mCurrentHood.ProductCode.ToUpper().Contains("-L-RIGHT"))
+                        {
+                            HoodWidthLeft = decimal.Zero;
+                        }
+                        OnPropertyChanged("CurrentHood");
+                        OnPropertyChanged("HoodHeight");
+                        OnPropertyChanged("HoodWidth");
+                        OnPropertyChanged("HoodWidthExtra");
+                        OnPropertyChanged("HoodWidthLeft");
+                        OnPropertyChanged("HoodWidthRight");
+                        OnPropertyChanged("HoodLength");
+                        OnPropertyChanged("HoodLengthExtra");
+                        OnPropertyChanged("ExtraVisibilityLength");
+                        OnPropertyChanged("ExtraVisibilityRight");
+                        OnPropertyChanged("ExtraVisibilityLeft");
+                        OnPropertyChanged("ExtraRightVisibility");
+                        OnPropertyChanged("ExtraLeftVisibility");
+                        OnPropertyChanged("VisibilityMaterial");
+                        OnPropertyChanged("VisibilityExtraMaterial");
+                        OnPropertyChanged("hoodBuildInfo");
+                        this.DrawPicture();
+                    }
+                }
+            }
+        }
+
+        public HoodBuildInfo hoodBuildInfo
+        {
+            get
+            {
+                return m_hoodBuildInfo;
+            }
+            set
+            {
+                if (value != m_hoodBuildInfo)
+                {
+                    m_hoodBuildInfo = value;
+                    OnPropertyChanged("hoodBuildInfo");
+                    OnPropertyChanged("HoodHeight");
+                    OnPropertyChanged("HoodWidth");
+                    OnPropertyChanged("HoodWidthExtra");
+                    OnPropertyChanged("HoodWidthLeft");
+                    OnPropertyChanged("HoodWidthRight");
+                    OnPropertyChanged("HoodLength");
+                    OnPropertyChanged("HoodLengthExtra");
+
+                    OnPropertyChanged("JacketHeight");
+                    OnPropertyChanged("MaterialID");
+                    OnPropertyChanged("MaterialForSidesID");
+                    OnPropertyChanged("MaterialForRoofID");
+
+                    this.DrawPicture();
+                }
+            }
+        }
+
+        private string n_materialID = "1";
+        private string n_materialForSidesID = "82";
+        private string n_materialForRoofID = "69";
+
+        public List<Material> Materials
+        {
+            get { return GetAllMaterials(); }
+            private set { }
+        }
+        public List<Material> MaterialsForSides
+        {
+            get { return GetAllMaterialsForSides(); }
+            private set { }
+        }
+        public List<Material> MaterialsForRoof
+        {
+            get { return GetAllMaterialsForRoof(); }
+            private set { }
+        }
+        public ObservableCollection<Hood> Hoods
+        {
+            get { return new ObservableCollection<Hood>(GetAllHoods()); }
+            private set { }
+        }
+
+
+
+        public decimal HoodHeight
+        {
+            get { return m_hoodBuildInfo.Height.GetValue(LengthUnits.mm); }
+            set
+            {
+                if (this.HoodHeight != value)
+                {
+                    m_hoodBuildInfo.Height.SetValue(value, LengthUnits.mm);
+                    OnPropertyChanged("HoodHeight");
+                    this.DrawPicture();
+                }
+            }
+        }
+
+        public decimal HoodWidth
+        {
+            get { return m_hoodBuildInfo.Width.GetValue(LengthUnits.mm); }
+            set
+            {
+                if (this.HoodWidth != value)
+                {
+                    m_hoodBuildInfo.Width.SetValue(value, LengthUnits.mm);
+                    OnPropertyChanged("HoodWidth");
+                    this.DrawPicture();
+                }
+            }
+        }
+
+        public bool CheckBox_Checked
+        {
+            get
+            {
+                return checkBoxChecked;
+            }
+            set
+            {
+                if (checkBoxChecked != value)
+                {
+                    checkBoxChecked = value;
+                }
+            }
+        }
+
+        public decimal HoodWidthExtra
+        {
+            get
+            {
+                // L-left or L-right = h-width 
+                // if left: 
+                if (mCurrentHood != null)
+                {
+                    if (mCurrentHood.IsLeftHanded())
+                    {
+                        return m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthLeft.GetValue(LengthUnits.mm);
+                    }
+                    else if (mCurrentHood.IsRightHanded())
+                    {
+                        return m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthRight.GetValue(LengthUnits.mm);
+                    }
+                    return m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthRight.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthLeft.GetValue(LengthUnits.mm);
+                }
+                return decimal.Zero;
+            }
+            set
+            {
+                if (this.HoodWidthExtra != value)
+                {
+                    if (mCurrentHood.IsLeftHanded())
+                    {
+                        var leftValue = m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - value;
+                        m_hoodBuildInfo.WidthLeft.SetValue(leftValue, LengthUnits.mm);
+                        OnPropertyChanged("HoodWidthExtra");
+                        OnPropertyChanged("HoodWidthLeft");
+
+                    }
+                    else if (mCurrentHood.IsRightHanded())
+                    {
+                        var rightValue = m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - value;
+                        m_hoodBuildInfo.WidthRight.SetValue(rightValue, LengthUnits.mm);
+                        OnPropertyChanged("HoodWidthExtra");
+                        OnPropertyChanged("HoodWidthRight");
+                    }
+                    else
+                    {
+                        var extraValue = m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - value - m_hoodBuildInfo.WidthLeft.GetValue(LengthUnits.mm);
+                        m_hoodBuildInfo.WidthRight.SetValue(extraValue, LengthUnits.mm);
+                        OnPropertyChanged("HoodWidthExtra");
+                        OnPropertyChanged("HoodWidthRight");
+                    }
+
+                    this.DrawPicture();
+                }
+            }
+        }
+
+        public decimal HoodWidthRight
+        {
+            get { return m_hoodBuildInfo.WidthRight.GetValue(LengthUnits.mm); }
+            set
+            {
+                if (this.HoodWidthRight != value && !mCurrentHood.ProductCode.ToUpper().Contains("-L-LEFT"))
+                {
+                    var val = m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - value - (m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthRight.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthLeft.GetValue(LengthUnits.mm));
+                    m_hoodBuildInfo.WidthRight.SetValue(value, LengthUnits.mm);
+                    m_hoodBuildInfo.WidthLeft.SetValue(val, LengthUnits.mm);
+                    OnPropertyChanged("HoodWidthRight");
+                    OnPropertyChanged("HoodWidthLeft");
+                    this.DrawPicture();
+                }
+            }
+        }
+        public decimal HoodWidthLeft
+        {
+            get { return m_hoodBuildInfo.WidthLeft.GetValue(LengthUnits.mm); }
+            set
+            {
+                if (this.HoodWidthLeft != value && !mCurrentHood.ProductCode.ToUpper().Contains("-L-RIGHT"))
+                {
+                    var val = m_hoodBuildInfo.WidthRight.GetValue(LengthUnits.mm) + value + (m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthRight.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthLeft.GetValue(LengthUnits.mm));
+                    m_hoodBuildInfo.WidthLeft.SetValue(value, LengthUnits.mm);
+                    m_hoodBuildInfo.Length.SetValue(val, LengthUnits.mm);
+                    OnPropertyChanged("HoodWidthLeft");
+                    OnPropertyChanged("HoodLength");
+                    this.DrawPicture();
+                }
+            }
+        }
+        public decimal HoodLength
+        {
+            get { return m_hoodBuildInfo.Length.GetValue(LengthUnits.mm); }
+            set
+            {
+                if (this.HoodLength != value)
+                {
+                    m_hoodBuildInfo.Length.SetValue(value, LengthUnits.mm);
+                    OnPropertyChanged("HoodLength");
+                    OnPropertyChanged("HoodWidthExtra");
+                    this.DrawPicture();
+                }
+            }
+        }
+
+        public decimal HoodLengthExtra
+        {
+            get { return m_hoodBuildInfo.LengthExtra.GetValue(LengthUnits.mm); }
+            set
+            {
+                if (this.HoodLengthExtra != value)
+                {
+                    m_hoodBuildInfo.LengthExtra.SetValue(value, LengthUnits.mm);
+                    OnPropertyChanged("HoodLengthExtra");
+                    this.DrawPicture();
+                }
+            }
+        }
+        public decimal JacketHeight
+        {
+            get { return m_hoodBuildInfo.JacketHeight.GetValue(LengthUnits.mm); }
+            set
+            {
+                if (this.JacketHeight != value)
+                {
+                    m_hoodBuildInfo.JacketHeight.SetValue(value, LengthUnits.mm);
+                    OnPropertyChanged("JacketHeight");
+                    this.DrawPicture();
+                }
+            }
+        }
+
+        public string MaterialID
+        {
+            get
+            {
+                return this.n_materialID;
+            }
+            set
+            {
+                if (this.MaterialID != value)
+                {
+                    this.n_materialID = hoodBuildInfo.MaterialID = value;
+                    OnPropertyChanged("MaterialID");
+                    this.DrawPicture();
+                }
+            }
+        }
+
+        public string MaterialForSidesID
+        {
+            get
+            {
+                return this.n_materialForSidesID;
+            }
+            set
+            {
+
+                var val = this.ValidateMaterial(value);
+                if (this.MaterialForSidesID != val)
+                {
+                    this.n_materialForSidesID = hoodBuildInfo.MaterialForSidesID = val;
+                    OnPropertyChanged("MaterialForSidesID");
+                    this.DrawPicture();
+                }
+            }
+        }
+
+        private string ValidateMaterial(string value)
+        {
+            var val = value;
+            switch (val)
+            {
+                case "R":
+                    val = "82";
+                    break;
+                case "E":
+                    val = "69";
+                    break;
+            }
+            return val;
+        }
+
+
+        public string MaterialForRoofID
+        {
+            get
+            {
+                return this.n_materialForRoofID;
+            }
+            set
+            {
+                var val = this.ValidateMaterial(value);
+                if (this.MaterialForRoofID != val)
+                {
+                    this.n_materialForRoofID = hoodBuildInfo.MaterialForRoofID = val;
+                    OnPropertyChanged("MaterialForRoofID");
+                    this.DrawPicture();
+                }
+            }
+        }
+
+        public string OldDeviceHandle
+        {
+            get { return oldDeviceHandle; }
+            set
+            {
+                oldDeviceHandle = value;
+                OnPropertyChanged("ButtonText");
+                OnPropertyChanged("CancelButtonsVisibility");
+                DrawPicture();
+            }
+        }
+
+        public string ButtonText
+        {
+            get { return string.IsNullOrEmpty(OldDeviceHandle) ? "Export" : "Update"; }
+            private set { }
+        }
+
+        public System.Windows.Visibility ExtraVisibilityLength
+        {
+            get
+            {
+                return CurrentHood != null && !string.IsNullOrEmpty(CurrentHood.ProductCode) && (CurrentHood.ProductCode.ToUpper().Contains("-L-") ||
+                    (CurrentHood.ProductCode.ToUpper().EndsWith("-T") && !CurrentHood.ProductCode.ToUpper().Equals("EVAC-T")))
+                    ? Visibility.Visible : Visibility.Collapsed;
+            }
+            private set { }
+        }
+        public System.Windows.Visibility ExtraVisibilityRight
+        {
+            get
+            {
+                return CurrentHood != null && !string.IsNullOrEmpty(CurrentHood.ProductCode) && CurrentHood.ProductCode.ToUpper().EndsWith("-T") && !CurrentHood.ProductCode.ToUpper().Equals("EVAC-T")
+                    ? Visibility.Visible : Visibility.Collapsed;
+            }
+            private set { }
+        }
+        public System.Windows.Visibility ExtraVisibilityLeft
+        {
+            get
+            {
+                return CurrentHood != null && !string.IsNullOrEmpty(CurrentHood.ProductCode) && CurrentHood.ProductCode.EndsWith("-T") && !CurrentHood.ProductCode.ToUpper().Equals("EVAC-T")
+                    ? Visibility.Visible : Visibility.Collapsed;
+            }
+            private set { }
+        }
+        public System.Windows.Visibility ExtraRightVisibility
+        {
+            get
+            {
+                var visible = this.ExtraVisibilityRight;
+                if (visible != Visibility.Visible)
+                {
+                    if (CurrentHood != null && CurrentHood.IsLeftHanded())
+                    {
+                        visible = Visibility.Visible;
+                    }
+                }
+                return visible;
+            }
+        }
+        public System.Windows.Visibility ExtraLeftVisibility
+        {
+            get
+            {
+                var visible = this.ExtraVisibilityLeft;
+                if (visible != Visibility.Visible)
+                {
+                    if (CurrentHood != null && CurrentHood.IsRightHanded())
+                    {
+                        visible = Visibility.Visible;
+                    }
+                }
+                return visible;
+            }
+        }
+        public System.Windows.Visibility VisibilityMaterial
+        {
+            get
+            {
+                switch (VisibilityExtraMaterial)
+                {
+                    case System.Windows.Visibility.Visible:
+                        return Visibility.Collapsed;
+                    case System.Windows.Visibility.Collapsed:
+                        return Visibility.Visible;
+                    case System.Windows.Visibility.Hidden:
+                        return Visibility.Hidden;
+                    default:
+                        return Visibility.Visible;
+                }
+            }
+            private set { }
+        }
+        public System.Windows.Visibility VisibilityExtraMaterial
+        {
+            get
+            {
+                return CurrentHood != null && !string.IsNullOrEmpty(CurrentHood.ProductCode) && (CurrentHood.ProductCode.ToUpper().Contains("EVAC-T") || CurrentHood.ProductCode.ToUpper().Contains("EVAC-F")) ? Visibility.Visible : Visibility.Collapsed;
+            }
+            private set { }
+        }
+
+        /// <summary>
+        /// Overrides base method
+        /// </summary>
+        public override void DrawPicture()
+        {
+            if (this.CanDrawPicture())
+            {
+                Task<BitmapImage>.Factory.StartNew(() =>
+                {
+                    var image = new BitmapImage();
+                    if (mCurrentHood != null)
+                    {
+                        mCurrentHood.hoodBuildInfo = Utils.DeepClone<HoodBuildInfo>(m_hoodBuildInfo);
+                        ServiceUtils su = new ServiceUtils();
+                        su.GetPicture<Hood>(mCurrentHood, true, true);
+
+                        image.BeginInit();
+                        image.StreamSource = new System.IO.MemoryStream(mCurrentHood.Image.ToArray());
+                        image.EndInit();
+                        mCurrentHood.Image.Close();
+                        image.Freeze();
+                    }
+                    return image;
+                }).ContinueWith((task) =>
+                {
+                    if (task.Exception == null)
+                    {
+                        Image = task.Result;
+                    }
+                    else
+                    {
+                        foreach (var ex in task.Exception.InnerExceptions)
+                        {
+                            m_ErrorHandler.AddError(ex);
+                        }
+                    }
+                }, TaskScheduler.FromCurrentSynchronizationContext());
+            }
+            else
+            {
+                Image = new BitmapImage(new Uri(InstallationInfo.GetInstance().GetInstallationDirectory() + @"\Resources\noImage.gif"));
+            }
+        }
+
+        /// <returns>returns bool</returns>
+        private bool CanDrawPicture()
+        {
+            var can = true;
+            if (mCurrentHood == null || m_hoodBuildInfo.Height.GetValue(LengthUnits.mm) == 0.1m || m_hoodBuildInfo.Width.GetValue(LengthUnits.mm) == 0.1m || m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) == 0.1m)
+            {
+                can = false;
+            }
+            if (m_hoodBuildInfo.MaterialID == string.Empty)
+            {
+                can = false;
+            }
+            return can;
+        }
+
+        private List<Hood> GetAllHoods()
+        {
+            return serv.GetAllHoods();
+        }
+
+        public List<Material> GetAllMaterials()
+        {
+            return serv != null ? serv.GetlAllMaterials() : new List<Material>();
+        }
+
+        public List<Material> GetAllMaterialsForSides()
+        {
+            return serv != null ? serv.GetlAllMaterialsForSides() : new List<Material>();
+        }
+
+        public List<Material> GetAllMaterialsForRoof()
+        {
+            return serv != null ? serv.GetlAllMaterialsForRoof() : new List<Material>();
+        }
+
+        public void PlaceHoodInCad(object parameter)
+        {
+            // Krav med holen på midten behöver undantas
+            if (mCurrentHood.ProductCode.ToUpper().StartsWith("AK"))
+            {
+                m_hoodBuildInfo.Hole1 = null;
+                m_hoodBuildInfo.Hole2 = null;
+                m_hoodBuildInfo.Hole3 = null;
+                m_hoodBuildInfo.Hole4 = null;
+            }
+            mCurrentHood.hoodBuildInfo = Utils.DeepClone<HoodBuildInfo>(hoodBuildInfo);
+            serv.QpdServiceImpl.ExportQpdProductToAutocad<Hood, Hood>(mCurrentHood, new BraraniaSelializer<Hood>(), this.OldDeviceHandle);
+            m_hoodBuildInfo.Hole1 = null;
+            m_hoodBuildInfo.Hole2 = null;
+            m_hoodBuildInfo.Hole3 = null;
+            m_hoodBuildInfo.Hole4 = null;
+            OldDeviceHandle = null;
+        }
+
+        public void CancelUpdate(object parameter)
+        {
+            m_hoodBuildInfo.Hole1 = null;
+            m_hoodBuildInfo.Hole2 = null;
+            m_hoodBuildInfo.Hole3 = null;
+            m_hoodBuildInfo.Hole4 = null;
+            OldDeviceHandle = null;
+        }
+
+        public ICommand PlaceHoodInCadCommand
+        {
+            get;
+            internal set;
+        }
+
+        public ICommand CancelUpdateCommand
+        {
+            get;
+            internal set;
+        }
+
+        private bool CanExecutePlaceHoodInCadCommand(object parameter)
+        {
+            if (VisibilityExtraMaterial == Visibility.Visible)
+            {
+                if (MaterialForRoofID == null || MaterialForSidesID == null)
+                {
+                    return false;
+                }
+            }
+            if (VisibilityMaterial == Visibility.Visible && MaterialID == null)
+            {
+                return false;
+            }
+            if (CurrentHood != null && CanDrawPicture())
+            {
+                return true;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using log4net;
+using Brarania.BusinessLayerEntities;
+using Welvidor.GlobalEntities;
+using Welvidor.PluginService;
+using Brarania.BusinessLayerLogic;
+
+namespace Brarania.BusinessLayerLogic
+{
+    public class DeviceService
+    {
+
+        public readonly QpdService QpdServiceImpl;
+        public IErrorHandler m_ErrorHandler;
+
+        public DeviceService(IErrorHandler errHandler)
+        {
+            m_ErrorHandler = errHandler;
+
+            QpdServiceImpl = new QpdService(m_ErrorHandler,
+                "Brarania",
+                "BelviLix plugin for Brarania",
+                "BelviLix plugin for BraraniaTemps");
+        }
+
+        public List<DeviceInfo> GetAllDeviceFamilies(eAirSide airside)
+        {
+            var devicesFamiliesList = QpdServiceImpl.GetAllOfType<DeviceInfo, ProductItem>(GetallDeviceQpdFamilies(airside), false, true);
+            devicesFamiliesList.ForEach(item => item.Airside = airside);
+
+            return devicesFamiliesList
+                .OrderBy(d => d.ProductCode == "RV")
+                .ThenBy(d => d.ProductCode == "RH")
+                .ThenBy(d => d.ProductCode == "FHC-5025-Circular")
+                .ThenBy(d => d.ProductCode == "FHC-5025-Rect")
+                .ThenBy(d => d.ProductCode == "FHC-5050-Circular")
+                .ThenBy(d => d.ProductCode == "FHC-5050-Rect")
+                .ThenBy(d => d.ProductCode == "FHV-5025-Circular")
+                .ThenBy(d => d.ProductCode == "FHV-5025-Rect")
+                .ThenBy(d => d.ProductCode == "FHV-5050-Circular")
+                .ThenBy(d => d.ProductCode == "FHV-5050-Rect")
+                .ThenBy(d => d.ProductCode == "Exhaust spigot")
+                .ThenBy(d => d.ProductCode == "UV Safe Cyklotec")
+                .ThenBy(d => d.ProductCode == "Cyklotec")
+                .ThenBy(d => d.ProductCode == "Extract air grille")
+                .ToList();
+        }
+
+        public List<DeviceInfo> GetAllDeviceSizesForFamily(DeviceInfo family)
+        {           
+
+            var prodSizes = GetAllQpdProductSizes(family.QpdServerID);
+
+            List<DeviceInfo> devicesSizesList = QpdServiceImpl.GetAllOfType<DeviceInfo, ProductSize>(prodSizes, false, true);
+            devicesSizesList.ForEach(item => item.Airside = family.Airside);
+
+            return devicesSizesList;
+        }
+
+        private List<ProductItem> GetallDeviceQpdFamilies(eAirSide airside)
+        {
+            QpdProductManager m_coreImpl = new QpdProductManager("Brarania");
+            partClassId neededPartClassID = airside == eAirSide.SupplyAir ? partClassId.PCC_AIRTERMINALS : partClassId.PCC_EXHAUSTAIRTERMINALS;
+
+            var items = m_coreImpl.GetProductFamilies
+                                    (cat => (cat as ProductCategory).PartClassID == neededPartClassID,
+                                        null).Where(product => !product.ID.Contains("Exhaust spigot *+*-*"))
+                                    .ToList();
+            return items;
+        }
+
+        public List<ProductSize> GetAllQpdProductSizes(string pFamilyId)
+        {
+            QpdProductManager m_coreImpl = new QpdProductManager("Brarania");
+            var items = m_coreImpl.GetProductSizes(pFamilyId);
+            return items;
+        }
+
+        public void GetQAttribute(DeviceInfo device, string desc)
+        {
+        }
+    }
+}

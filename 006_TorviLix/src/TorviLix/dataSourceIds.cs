@@ -1,0 +1,11 @@
+namespace TorviLix
+{    
+    public enum dataSourceIds
+    {
+        // ids in this list should be synchronized with server-side constant list (SourceId class).
+
+        srcContentFolder = 0,
+        srcWebFolder = 1,
+        srcUserDb = 2,
+    };
+}

@@ -1,0 +1,10 @@
+using Welvidor.GlobalEntities;
+using System.Collections.Generic;
+
+namespace Welvidor.PluginService
+{
+    public interface IManufacturerRepository
+    {
+        IEnumerable<ProductManufacturer> Manufacturers { get; }
+    }
+}
