@@ -374,7 +374,7 @@ namespace Brarania.BusinessLayerEntities
 		{
 			var devs = GetAllDevicesOfAirside(airside);
 			decimal TotalAirFlow = 0M;
-			devs.ForEach(dev => TotalAirFlow += dev.UserGivenReqAirFlow.GetValue(IrtParams.AirFlowUnits.m3_s));
+			devs.ForEach(dev => TotalAirFlow += dev.UserGivenReqAirFlow.GetValue(IrtParams.AirFlowUnits.l_s));
 			return TotalAirFlow;
 		}
 

@@ -158,7 +158,7 @@ namespace Welvidor.PluginService
                 var d = (obj as DeviceInfo);
                 if (d != null)
                 {
-                    if(d.Airside == eAirSide.SUPPLY || d.Airside == eAirSide.EXHAUST)
+                    if(d.Airside == eAirSide.SupplyAir || d.Airside == eAirSide.Extract)
                     {
                         if(d.IsAdditionalText)
                         {

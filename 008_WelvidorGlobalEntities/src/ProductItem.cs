@@ -11,6 +11,7 @@ namespace Welvidor.GlobalEntities
 {
     public enum ItemType
     {
+        Undefined = Unknown, MainCategory = ProductGroup, Database = Manufacturer,
         /// <summary>
         /// Unknown is pinned at -1 so the rest count up from 0: Discipline is 0, ProductClass is 1
         /// and ProductSize is 5.
@@ -31,6 +32,7 @@ namespace Welvidor.GlobalEntities
     public enum partClassId
     {
         pcUnknown = 0,
+        UNDEFINED = -1, PCC_HOODS = pcdOtherPart, PCC_AIRTERMINALS = pcdAirSupplyDevice, PCC_EXHAUSTAIRTERMINALS = pcdAirExctractDevice,
         pcRoot = 10,
         
         //덕트 173

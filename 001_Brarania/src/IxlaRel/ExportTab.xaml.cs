@@ -1,5 +1,5 @@
 /*
- * Loads the export panel's markup; it sets no data context and handles no events.
+ * Loads the export panel's markup, which creates its own FileTabViewModel; it handles no events.
  */
 using System.Windows.Controls;
 
@@ -7,7 +7,7 @@ using System.Windows.Controls;
 namespace IxlaRel
 {
     /// <summary>
-    /// Interaction logic for FileTab.xaml
+    /// Interaction logic for ExportTab.xaml
     /// </summary>
     public partial class ExportTab : UserControl
     {

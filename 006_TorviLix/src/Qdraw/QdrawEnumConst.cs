@@ -15,6 +15,8 @@ namespace Qdraw
         wmWireframeDimLabels = 0x3,
         wmRenderedDimValues = 0x4,
         wmRenderedDimLabels = 0x5,
+        showByParam = wmWireframeDimLabels,
+        onlyBounderies = vmWireframe,
     };   
     
     public enum taFlags

@@ -10,6 +10,7 @@ namespace TorviLix
         pcNone = -1,     // a part, comes from open projects, but is not supported by server library. Control. 
         pcUnknown = 0x0,
         pcRoot = 0xa,
+        PID_HVAC = pcRoot,  // partClassesChanged: the search scope over the whole class tree
         pcConnectionNode = 0xb,
 
         // discipline p (piping):

@@ -135,7 +135,7 @@ namespace Brarania.Application.ViewModels
         {
             get
             {
-                if (airside == eAirSide.supply && (QPDProduct)m_CurrentDeviceSize != null && ((QPDProduct)m_CurrentDeviceSize).ProductCode != null &&
+                if (airside == eAirSide.SupplyAir && (QPDProduct)m_CurrentDeviceSize != null && ((QPDProduct)m_CurrentDeviceSize).ProductCode != null &&
                     ((QPDProduct)m_CurrentDeviceSize).ProductCode.Contains("Supply air unit"))
                     return Visibility.Visible;
                 else
@@ -192,7 +192,7 @@ namespace Brarania.Application.ViewModels
                             m_CurrentDeviceSize.NumberOfConnections = NumOfConnections;
                         }
 
-                        if (airside == eAirSide.extract)
+                        if (airside == eAirSide.Extract)
                         {
                             // On the extract side, a numeric "NF" parameter of the size supplies
                             // both the list of cassette choices and the default count. For

@@ -66,12 +66,12 @@ namespace Brarania.Application.ViewModels
 
         public Boolean ContainsSupplyDevice()
         {
-            return m_ProductPackage.GetAllDevicesOfAirside(eAirSide.supply).Count > 0;
+            return m_ProductPackage.GetAllDevicesOfAirside(eAirSide.SupplyAir).Count > 0;
         }
 
         public Boolean ContainsExtractDevice()
         {
-            return m_ProductPackage.GetAllDevicesOfAirside(eAirSide.extract).Count > 0;
+            return m_ProductPackage.GetAllDevicesOfAirside(eAirSide.Extract).Count > 0;
         }
 
         public Boolean ContainsLight()

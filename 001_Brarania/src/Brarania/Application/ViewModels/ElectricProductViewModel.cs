@@ -132,7 +132,7 @@ namespace Brarania.Application.ViewModels
                 {
                     selectedProductType = value;
 
-                    if (selectedProductType == eElectricProductType.DistributioBox && !(CurrentElectricProduct is DistributionBox))
+                    if (selectedProductType == eElectricProductType.DistributionBox && !(CurrentElectricProduct is DistributionBox))
                     {
                         CurrentElectricProduct = DistributionBoxes.FirstOrDefault<DistributionBox>();
                     }
@@ -291,7 +291,7 @@ namespace Brarania.Application.ViewModels
         {
             get
             {
-                if (SelectedProductType != eElectricProductType.DistributioBox || !IsAdditionalText)
+                if (SelectedProductType != eElectricProductType.DistributionBox || !IsAdditionalText)
                 {
                     return Visibility.Hidden;
                 }

@@ -21,7 +21,7 @@ namespace Brarania.Application.ViewModels
 		List<Obstacle> obstacles { get; set; }
 		/// <summary>
 		/// -1 serves as an unset value that differs from the geometries offered, so the
-		/// constructor's assignment of Rectangular passes the inequality check and raises the label
+		/// constructor's assignment of Box passes the inequality check and raises the label
 		/// notifications; Geometries leaves it out.
 		/// </summary>
 		eGeometryType geometry = (eGeometryType)(-1);
@@ -38,7 +38,7 @@ namespace Brarania.Application.ViewModels
 			CancelUpdateCommand = new RelayCommand(CancelUpdate);
 			obstacles = serv.GetAllOtherParts();
 
-			Geometry = eGeometryType.Rectangular;
+			Geometry = eGeometryType.Box;
 
 			Dim1Text = "Height";
 			Dim3Text = "Length";
@@ -129,9 +129,9 @@ namespace Brarania.Application.ViewModels
 		{
 			get
 			{
-				// For any geometry other than Rectangular, the second dimension is labelled as a
+				// For any geometry other than Box, the second dimension is labelled as a
 				// diameter and the third is hidden.
-				if (Geometry == eGeometryType.Rectangular)
+				if (Geometry == eGeometryType.Box)
 					return "Width";
 				else
 					return "Diameter";
@@ -143,7 +143,7 @@ namespace Brarania.Application.ViewModels
 		{
 			get
 			{
-				if (Geometry == eGeometryType.Rectangular)
+				if (Geometry == eGeometryType.Box)
 					return Visibility.Visible;
 				else
 					return Visibility.Collapsed;

@@ -1,0 +1,37 @@
+/* Stand-in for the CAD host's .NET API: Runtime.IExtensionApplication and the attributes by which the host finds
+ * a plug-in's entry class and its commands. A build for the real host references the host's own assemblies in its place.
+ */
+using System;
+
+namespace Autodesk.AutoCAD.Runtime
+{
+    // The host calls Initialize when it loads the plug-in and Terminate when it shuts down.
+    public interface IExtensionApplication
+    {
+        void Initialize();
+
+        void Terminate();
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public sealed class ExtensionApplicationAttribute : Attribute
+    {
+        public ExtensionApplicationAttribute(Type type)
+        {
+            Type = type;
+        }
+
+        public Type Type { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class CommandMethodAttribute : Attribute
+    {
+        public CommandMethodAttribute(string globalName)
+        {
+            GlobalName = globalName;
+        }
+
+        public string GlobalName { get; }
+    }
+}
