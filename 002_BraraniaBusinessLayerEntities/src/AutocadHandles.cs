@@ -22,6 +22,11 @@ namespace Welvidor
             }
         }
 
+        public List<string> GetHandlesList()
+        {
+            return this;
+        }
+
         public string GetAcadHandlesString()
         {
             return string.Join(" ", this);

@@ -23,7 +23,7 @@ namespace Welvidor.PluginService
         }
 
 
-        public static object CreateMultilineText(string text, System.Windows.Media.Media3D.Point3D point, Vector3d direction, double width, string styleName, double defaultTextHeight)
+        public static ObjectId CreateMultilineText(string text, System.Windows.Media.Media3D.Point3D point, Vector3d direction, double width, string styleName, double defaultTextHeight)
         {
             Point3d loc = new Point3d(point.X, point.Y, point.Z);
             ObjectId objId = new ObjectId();

@@ -337,7 +337,7 @@ namespace Welvidor.PluginService
 					Type = Node.isDiscipline() ? ItemType.Discipline : Node.isDatabase() ? ItemType.Database :
 					Node.isProductGroup() ? ItemType.ProductGroup :
 					Node.isProductClass() ? ItemType.ProductClass : ItemType.Undefined,
-					PartClassID = Node.pcId()
+					PartClassID = (Welvidor.GlobalEntities.partClassId)Node.pcId()
 				};
 
 				List<ProductItem> subNodes = new List<ProductItem>();
@@ -388,7 +388,7 @@ namespace Welvidor.PluginService
 					ID = Node.id,
 					Description = Node.desc,
 					ProductCode = Node.code,
-					PartClassID = Node.pcId()
+					PartClassID = (Welvidor.GlobalEntities.partClassId)Node.pcId()
 				};
 
 				List<ProductItem> subNodes = new List<ProductItem>();

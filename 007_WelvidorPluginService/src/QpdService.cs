@@ -18,8 +18,8 @@ using Brarania.BusinessLayerEntities;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.EditorInput;
 using System.Threading.Tasks;
-using Welvidor.ExchangeService;
 using ObjectId = Autodesk.AutoCAD.DatabaseServices.ObjectId;
+using Light = Brarania.BusinessLayerEntities.Light;
 
 namespace Welvidor.PluginService
 {
@@ -288,9 +288,9 @@ namespace Welvidor.PluginService
             handles.Add(handle);
 
             Point3D p = MagiComAttributeUtils.GetPartAttribute<Point3D>(handle, "/part/position/wcs");
-            JigglerUtils.JiggRetVal res = JigglerUtils.Jigg(handles, p);
+            JigglerUtils.JigglingResult res = JigglerUtils.Jigg(handles, p);
 
-            if (res != JigglerUtils.JiggRetVal.OK)
+            if (res != JigglerUtils.JigglingResult.JigglingResultOk)
             {
                 MagiComUtils.ErasePart(handles);
                 handle = string.Empty;

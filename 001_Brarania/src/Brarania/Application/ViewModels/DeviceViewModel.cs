@@ -812,7 +812,7 @@ namespace Brarania.Application.ViewModels
             {
                 Task.Factory.StartNew(() =>
                     {
-                        DeviceInfo deviceClone = BusinessLayerEntities.Utils.DeepClone(m_CurrentDeviceSize);
+                        DeviceInfo deviceClone = Welvidor.GlobalEntities.Utils.DeepClone(m_CurrentDeviceSize);
                         BitmapImage temp = new BitmapImage();
                         if ((QPDProduct)deviceClone != null)
                         {

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Brarania.BusinessLayerEntities;
 using Brarania.BusinessLayerLogic;
 using System.Drawing;
-using DxfLib;
 using System.IO;
 using System.Windows.Media.Imaging;
 using Welvidor.GlobalEntities;
@@ -550,6 +549,7 @@ namespace Brarania.Application.ViewModels
                     case eMountType.Recessed:
                     case eMountType.RecessedVertical:
                     case eMountType.Suspended:
+                    case eMountType.PendantEvacF:
                         {
                             return true;
                         }

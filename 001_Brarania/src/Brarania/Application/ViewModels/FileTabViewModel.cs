@@ -5,8 +5,6 @@ using Brarania.BusinessLayerEntities;
 using System.Windows;
 using System.Windows.Input;
 using Brarania.BusinessLayerLogic;
-using DxfLib;
-using System.Windows.Controls.DataVisualization.Charting;
 
 namespace Brarania.Application.ViewModels
 {

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Windows.Media.Imaging;
-using Brarania.BusinessLayerLogic.BraraniaWebServices;
 using Brarania.BusinessLayerLogic;
 using System.Windows.Automation;
 using Brarania.BusinessLayerEntities;

@@ -57,8 +57,8 @@ namespace Brarania.Application.ViewModels
 			    // otherwise the view model has no ImportInfo and no commands.
 			    if (MagiComCommonUtils.IsBelviLixLoaded(0))
 			    {
-				    ExtractSystems = MagiComCommonUtils.GetBelviLixSystems("DuctWork", (system) => system.SystemTypeID == MagiDefines.EWA_SystemType.EWA_ST_Duct_Exhaust);
-				    SupplySystems = MagiComCommonUtils.GetBelviLixSystems("DuctWork", (system) => system.SystemTypeID == MagiDefines.EWA_SystemType.EWA_ST_Duct_Supply);
+				    ExtractSystems = MagiComCommonUtils.GetBelviLixSystems("DuctWork", (system) => system.SystemTypeID == MagiDefines.EWA_SystemType.EWA_SUBSYSTEMTYPE_EXTRACT);
+				    SupplySystems = MagiComCommonUtils.GetBelviLixSystems("DuctWork", (system) => system.SystemTypeID == MagiDefines.EWA_SystemType.EWA_SUBSYSTEMTYPE_SUPPLY);
 				    ImportInfo = new ImportInfo();
 				    // Both system lists must be fetched first, because the saved system titles are
 				    // matched against them.
