@@ -30,7 +30,7 @@ namespace Brarania.AddinApplication
         private static bool ribbonLoaded = false;
         private static BraraniaPalette braraniaPalette = new BraraniaPalette();
         private bool HandlingItemInitializedEvent = false;
-        private BelviLix.Plugins.Updater updater = new BelviLix.Plugins.Updater(
+        private global::BelviLix.Plugins.Updater updater = new global::BelviLix.Plugins.Updater(
             System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\PluginUpdater.exe",
             "mcaca", "Brarania BelviLix plugin", "Brarania BelviLix plugin", false);
 
