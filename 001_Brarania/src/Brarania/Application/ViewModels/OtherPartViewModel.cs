@@ -159,6 +159,7 @@ namespace Brarania.Application.ViewModels
 				if (geometry != value)
 				{
 					geometry = value;
+					OnPropertyChanged("Geometry");
 					OnPropertyChanged("Dim2Text");
 					OnPropertyChanged("Dim3Visibility");
 				}
