@@ -40,7 +40,7 @@ namespace Brarania.BusinessLayerEntities
 
             if (angle > 90 || (Math.Abs(angle - 90) < 0.01 && Direction.Y < 0.01))
             {
-                angle -= 80;
+                angle -= 180;
             }
 
             var rotmat = Matrix3d.Rotation((0.017453292519943295 * angle) * (Direction.Y < 0 ? -1 : 1), new Vector3d(0, 0, 1), point);

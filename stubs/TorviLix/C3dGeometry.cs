@@ -1,7 +1,7 @@
 /* Stand-in for the native product-data server's renderer, Qdraw C3dGeometry (not rebuilt: a plain stand-in).
- * It holds a product's qmodel parameter set and the view settings, and produces plain outputs: a blank
- * PNG of the asked size in the background colour, a DXF with empty sections, and qmodel bytes that
- * carry the product id, the version cap and the parameters as set.
+ * It holds a product's qmodel parameter set and the background colour, and produces plain outputs: a
+ * blank PNG of the asked size in that colour, a DXF with empty sections, and qmodel bytes that carry
+ * the product id, the version cap and the parameters as set. It draws no view, so it keeps no view settings.
  */
 using System.Collections.Generic;
 using System.Drawing;
@@ -17,11 +17,7 @@ namespace Qdraw
         private string productId;
         private short qmodelVersionId;
         private readonly List<KeyValuePair<string, string>> parameters = new List<KeyValuePair<string, string>>();
-        private viewMode mode = viewMode.vmRendered;
         private Color background = Color.White;
-        private Color dimText = Color.Black;
-        private float horizontalAngle;
-        private float verticalAngle;
 
         internal void load(string id, string parameterSet, short versionId)
         {
@@ -66,11 +62,11 @@ namespace Qdraw
             return true;
         }
 
-        public void setViewMode(viewMode viewMode) { mode = viewMode; }
+        public void setViewMode(viewMode viewMode) { }
         public void setRenderBkgColor(short r, short g, short b) { background = Color.FromArgb(r, g, b); }
-        public void setDimtextColor(short r, short g, short b) { dimText = Color.FromArgb(r, g, b); }
-        public void setViewAngle(float horizontal, float vertical) { horizontalAngle = horizontal; verticalAngle = vertical; }
-        public void rotateViewAngleHorizontal(float degrees) { horizontalAngle += degrees; }
+        public void setDimtextColor(short r, short g, short b) { }
+        public void setViewAngle(float horizontal, float vertical) { }
+        public void rotateViewAngleHorizontal(float degrees) { }
 
         public bool drawPng(string filePath, short width, short height)
         {

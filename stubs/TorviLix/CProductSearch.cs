@@ -1,9 +1,9 @@
 /* Stand-in for the native product-data server, TorviLix CProductSearch and its items (not rebuilt: a small replacement).
  * A search walks the tree QpdSrv serves: discipline nodes, sub nodes, the sizes of a family, the
  * geometry and properties of a size (a family gives those of its first size), and writes a family
- * with its sizes to a .qpd file. The data source, description language and part class only record
- * the scope the caller asks for: the sample content has one source, English descriptions, and is
- * searched over the whole class tree.
+ * with its sizes to a .qpd file. The data source, description language and part class the caller
+ * asks for are not kept: the sample content has one source, English descriptions, and is searched
+ * over the whole class tree.
  */
 using System.Collections.Generic;
 using System.IO;
@@ -40,14 +40,11 @@ namespace TorviLix
     public class CProductSearch
     {
         private short qmodelMaxVersionId = short.MaxValue;
-        private dataSourceIds dataSource = dataSourceIds.DPID_MAIN;
-        private string descriptionLng = "English";
-        private partClassId pc = partClassId.PID_HVAC;
 
         public void setQmodelMaxVersionId(short versionId) { qmodelMaxVersionId = versionId; }
-        public void setDataSource(dataSourceIds source) { dataSource = source; }
-        public void setDescriptionLng(string language) { descriptionLng = language; }
-        public void setPc(partClassId partClass) { pc = partClass; }
+        public void setDataSource(dataSourceIds source) { }
+        public void setDescriptionLng(string language) { }
+        public void setPc(partClassId partClass) { }
 
         public bool getDisciplineNodes(ref CProductSearchItem[] nodes)
         {

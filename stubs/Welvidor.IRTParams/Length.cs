@@ -1,4 +1,4 @@
-/* Stand-in for the Welvidor units library (Welvidor.IRTParams): a length, base unit the metre. */
+/* Stand-in for the Welvidor units library (Welvidor.IRTParams): a length. */
 using System;
 using System.Runtime.Serialization;
 
@@ -14,27 +14,12 @@ namespace Welvidor.IRTParams
     [DataContract]
     public class Length : Quantity<LengthUnits>
     {
-        [DataMember(Name = "Text", EmitDefaultValue = false)]
-        private Text mText;
-
         public Length()
         {
         }
 
         public Length(decimal value, LengthUnits unit, Text text) : base(value, unit)
         {
-            mText = text;
-        }
-
-        protected override decimal ToBaseFactor(LengthUnits unit)
-        {
-            switch (unit)
-            {
-                case LengthUnits.mm:
-                    return 0.001m;
-                default:
-                    throw new ArgumentOutOfRangeException("unit", unit, "Unknown length unit");
-            }
         }
     }
 }

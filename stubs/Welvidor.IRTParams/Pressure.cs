@@ -10,8 +10,5 @@ namespace Welvidor.IRTParams
     [DataContract]
     public class Pressure
     {
-        public Pressure()
-        {
-        }
     }
 }

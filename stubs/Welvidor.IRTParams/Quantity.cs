@@ -1,10 +1,8 @@
 /* Stand-in for the Welvidor units library (Welvidor.IRTParams): the quantity behind Length and AirFlow.
- * A value is kept in the unit it was set in and read in any unit of its kind, converted through
- * each unit's factor to the kind's base unit. Serializable by BinaryFormatter and by the data-contract
- * serializers.
+ * The files name one unit of each kind (under several names), so a value reads back as it was set.
+ * Serializable by BinaryFormatter and by the data-contract serializers.
  */
 using System;
-using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace Welvidor.IRTParams
@@ -15,8 +13,6 @@ namespace Welvidor.IRTParams
     {
         [DataMember(Name = "Value")]
         private decimal mValue;
-        [DataMember(Name = "Unit")]
-        private TUnits mUnit;
 
         protected Quantity()
         {
@@ -29,21 +25,12 @@ namespace Welvidor.IRTParams
 
         public decimal GetValue(TUnits unit)
         {
-            if (EqualityComparer<TUnits>.Default.Equals(unit, mUnit))
-            {
-                return mValue;
-            }
-            return mValue * ToBaseFactor(mUnit) / ToBaseFactor(unit);
+            return mValue;
         }
 
         public void SetValue(decimal value, TUnits unit)
         {
-            ToBaseFactor(unit);
             mValue = value;
-            mUnit = unit;
         }
-
-        /// <summary>How many base units one of the given unit is.</summary>
-        protected abstract decimal ToBaseFactor(TUnits unit);
     }
 }

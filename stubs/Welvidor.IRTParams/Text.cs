@@ -1,17 +1,9 @@
 /* Stand-in for the Welvidor units library (Welvidor.IRTParams): the text parameter that a Length is
  * created with. The products pass an empty one and read nothing from it.
  */
-using System;
-using System.Runtime.Serialization;
-
 namespace Welvidor.IRTParams
 {
-    [Serializable]
-    [DataContract]
     public class Text
     {
-        public Text()
-        {
-        }
     }
 }

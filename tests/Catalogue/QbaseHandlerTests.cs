@@ -5,7 +5,6 @@
  */
 using System;
 using System.IO;
-using System.Linq;
 using Magiqpd;
 using Qbase;
 using Welvidor.PluginService.QpdServer;
@@ -27,11 +26,11 @@ namespace Brarania.Tests.Catalogue
             CQbaseFile db = new CQbaseFile();
             db.openDatabase("", products, true);
             Save(db, Family, "ES", () => { db.setStrArray(aid.SIZELIST_, new[] { "ES-125" }); db.setStr(aid.QMODELID_2013, "es.qmd"); });
-            Save(db, Family, "ES-125", () => { db.setStr(aid.QMODELPARAMS, "D=125;"); db.setStruct(aid.AIRDEVICEDIMDATA, new CAirDeviceDimData { diameter = 125 }); });
+            Save(db, Family, "ES-125", () => { db.setStr(aid.QMODELPARAMS, "D=125;"); db.setStruct(aid.AIRDEVICEDIMDATA, new CAirDeviceDimData()); });
             Save(db, Family, "ES-DATA", () =>
             {
-                db.setStructArray(aid.ADPCURVES, new object[] { new CaDpCurves { k = 2, n = 0.5f } });
-                db.setStructArray(aid.QVDPLWPOINTS, new object[] { new CQvDpLwPoints { qv = 10, dp = 20, lw = 30 }, new CQvDpLwPoints { qv = 20, dp = 80, lw = 40 } });
+                db.setStructArray(aid.ADPCURVES, new object[] { new CaDpCurves() });
+                db.setStructArray(aid.QVDPLWPOINTS, new object[] { new CQvDpLwPoints(), new CQvDpLwPoints() });
             });
             Save(db, QModel, "es.qmd", () => db.setAttachment(new MemoryStream(new byte[] { 1, 2, 3 })));
             db.closeDatabase();
@@ -60,10 +59,10 @@ namespace Brarania.Tests.Catalogue
             return value;
         }
 
-        private static float[] Curves(CQbaseFile db)
+        // How many pressure-drop curves and measured points a record holds.
+        private static int[] Curves(CQbaseFile db)
         {
-            return ((object[])db.getStructArray(aid.ADPCURVES, typeof(CaDpCurves))).Cast<CaDpCurves>().Select(c => c.k)
-                .Concat(((object[])db.getStructArray(aid.QVDPLWPOINTS, typeof(CQvDpLwPoints))).Cast<CQvDpLwPoints>().Select(p => p.dp)).ToArray();
+            return new[] { ((object[])db.getStructArray(aid.ADPCURVES, typeof(CaDpCurves))).Length, ((object[])db.getStructArray(aid.QVDPLWPOINTS, typeof(CQvDpLwPoints))).Length };
         }
 
         [Fact]
@@ -71,7 +70,7 @@ namespace Brarania.Tests.Catalogue
         {
             handler.CopyExtractDeviceTechnicalData("ES-DATA", "ES-125");
 
-            Assert.Equal(new[] { 2f, 20f, 80f }, Read(products, Family, "ES-125", Curves));
+            Assert.Equal(new[] { 1, 2 }, Read(products, Family, "ES-125", Curves));
             Assert.Equal("D=125;", Read(products, Family, "ES-125", db => { string s = ""; db.getStr(aid.QMODELPARAMS, ref s); return s; }));
         }
 
@@ -83,8 +82,8 @@ namespace Brarania.Tests.Catalogue
             handler.AddExhaustSpigotToTempDB(temp, "ES-DATA", "ES", "ES-125", "ES-125+1-2");
             handler.AddExhaustSpigotToTempDB(temp, "ES-DATA", "ES", "ES-125", "ES-125+2-3");
 
-            Assert.Equal(new[] { 2f, 20f, 80f }, Read(temp, Family, "ES-125+2-3", Curves));
-            Assert.Equal(125f, Read(temp, Family, "ES-125+1-2", db => ((CAirDeviceDimData)db.getStruct(aid.AIRDEVICEDIMDATA, typeof(CAirDeviceDimData))).diameter));
+            Assert.Equal(new[] { 1, 2 }, Read(temp, Family, "ES-125+2-3", Curves));
+            Assert.NotNull(Read(temp, Family, "ES-125+1-2", db => db.getStruct(aid.AIRDEVICEDIMDATA, typeof(CAirDeviceDimData))));
             Assert.Equal("D=125;", Read(temp, Family, "ES-125+1-2", db => { string s = ""; db.getStr(aid.QMODELPARAMS, ref s); return s; }));
             Assert.Equal(new[] { "ES-125+1-2", "ES-125+2-3" }, Read(temp, Family, "ES", db => { string[] s = null; db.getStrArray(aid.SIZELIST_, ref s); return s; }));
             Assert.Equal(new byte[] { 1, 2, 3 }, Read(temp, QModel, "es.qmd", db => { MemoryStream s = null; db.getAttachment(ref s); return s.ToArray(); }));

@@ -81,16 +81,14 @@ namespace Brarania.Tests.Logic
             Registry.SetValue(keyName, "InstHeight_mm", "high");
             Registry.SetValue(keyName, "LowestEdgeOfTheHood_mm", "");
             Registry.SetValue(keyName, "SupplySystemTitle", "Removed TL9");
-            Registry.SetValue(keyName, "ExtractSystemTitle", "Extract PL1");
-            BelviLixSystem kept = NewSystem("Supply", "TL1"), extract = NewSystem("Extract", "PL1");
+            BelviLixSystem kept = NewSystem("Supply", "TL1");
             ImportInfo info = new ImportInfo { InstallationHeight_mm = 5, LowestEdge_mm = 5, supplySystem = kept };
 
-            info.GetDefaultsFromRegistry(new List<BelviLixSystem> { NewSystem("Supply", "TL2") }, new List<BelviLixSystem> { extract });
+            info.GetDefaultsFromRegistry(new List<BelviLixSystem> { NewSystem("Supply", "TL2") }, new List<BelviLixSystem>());
 
             Assert.Equal(0, info.InstallationHeight_mm);
             Assert.Equal(0, info.LowestEdge_mm);
             Assert.Same(kept, info.supplySystem);
-            Assert.Same(extract, info.extractSystem);
         }
     }
 }

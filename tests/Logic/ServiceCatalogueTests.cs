@@ -30,7 +30,7 @@ namespace Brarania.Tests.Logic
         public void ServicesListTheSampleProductsOfTheirTabs()
         {
             Assert.Equal(new[] { "AK", "AKT", "AK-L-LEFT", "AK-L-RIGHT", "AK-T", "EVAC-T", "EVAC-F" }, Codes(new HoodService(null).GetAllHoodProductSizes()));
-            Assert.Equal(new[] { "LR-600", "LR-1200 vertical", "LS-1500", "LF-300" }, Codes(new LightService(null).GetAllLightProductSizes()));
+            Assert.Equal(new[] { "LR-600", "LR-1200 vertical", "LS-1500", "LF-300", "LP-1200" }, Codes(new LightService(null).GetAllLightProductSizes()));
             Assert.Equal(new[] { "DB-600" }, Codes(new DistributionBoxService(null).GetAllDistributionBoxSizes()));
             Assert.Equal(new[] { "Exhaust spigot 125", "Exhaust spigot 160" },
                 Codes(new DeviceService(null).GetAllQpdProductSizes("Ventilation;Air terminals;Extract air devices;Brarania;Exhaust spigot")));

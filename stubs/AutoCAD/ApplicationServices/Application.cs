@@ -1,5 +1,5 @@
 /* Stand-in for the CAD host's .NET API: ApplicationServices.Application and ApplicationServices.Core.Application,
- * the host's entry point holding one document manager. A build for the real host references the host's own assemblies in its place.
+ * the host's entry point holding one document manager.
  */
 using System;
 

@@ -1,6 +1,5 @@
 /* Stand-in for the CAD host's .NET API: ApplicationServices.DocumentCollection, Document and DocumentLock.
  * The manager holds one active document over an in-memory database; the stand-in runs no command line.
- * A build for the real host references the host's own assemblies in its place.
  */
 using System;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -16,11 +15,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class DocumentCollectionEventArgs : EventArgs
     {
-        public DocumentCollectionEventArgs(Document document)
-        {
-            Document = document;
-        }
-
         public Document Document { get; }
     }
 

@@ -1,5 +1,5 @@
 /* Stand-in for the CAD host's .NET API: Colors.Color, a colour given by a colour method and an index.
- * A build for the real host references the host's own assemblies in its place.
+ * Nothing reads a colour back, so the stand-in keeps none.
  */
 namespace Autodesk.AutoCAD.Colors
 {
@@ -10,18 +10,9 @@ namespace Autodesk.AutoCAD.Colors
 
     public sealed class Color
     {
-        private readonly ColorMethod m_ColorMethod;
-        private readonly short m_ColorIndex;
-
-        private Color(ColorMethod colorMethod, short colorIndex)
-        {
-            m_ColorMethod = colorMethod;
-            m_ColorIndex = colorIndex;
-        }
-
         public static Color FromColorIndex(ColorMethod colorMethod, short colorIndex)
         {
-            return new Color(colorMethod, colorIndex);
+            return new Color();
         }
     }
 }

@@ -1,6 +1,4 @@
-/* Stand-in for the CAD host's .NET API: DatabaseServices.Database, a drawing held in memory as objects keyed by handle.
- * A build for the real host references the host's own assemblies in its place.
- */
+/* Stand-in for the CAD host's .NET API: DatabaseServices.Database, a drawing held in memory as objects keyed by handle. */
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,4 @@
-/* Stand-in for the CAD host's .NET API: DatabaseServices.Entity and MText, drawable objects and multiline text.
- * A build for the real host references the host's own assemblies in its place.
- */
+/* Stand-in for the CAD host's .NET API: DatabaseServices.Entity and MText, drawable objects and multiline text. */
 using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.DatabaseServices
@@ -12,18 +10,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public abstract class Entity : DBObject
     {
-        private ObjectId m_LayerId;
-
         public LineWeight LineWeight { get; set; }
 
-        // The stand-in has no drawing settings to copy; the callers set layer and line weight themselves.
+        // The stand-in draws nothing: it has no drawing settings to copy and keeps no layer.
         public void SetDatabaseDefaults()
         {
         }
 
         public void SetLayerId(ObjectId newValue, bool allowHidden)
         {
-            m_LayerId = newValue;
         }
 
         public virtual void TransformBy(Matrix3d transform)

@@ -1,6 +1,4 @@
-/* Stand-in for the CAD host's .NET API: DatabaseServices.ObjectId, Handle and OpenMode, the keys of the in-memory object store.
- * A build for the real host references the host's own assemblies in its place.
- */
+/* Stand-in for the CAD host's .NET API: DatabaseServices.ObjectId, Handle and OpenMode, the keys of the in-memory object store. */
 using System;
 
 namespace Autodesk.AutoCAD.DatabaseServices

@@ -1,6 +1,4 @@
-/* Stand-in for the CAD host's .NET API: DatabaseServices.ResultBuffer, TypedValue and DxfCode, lists of coded values such as extended data.
- * A build for the real host references the host's own assemblies in its place.
- */
+/* Stand-in for the CAD host's .NET API: DatabaseServices.ResultBuffer, TypedValue and DxfCode, lists of coded values such as extended data. */
 using System;
 using System.Collections.Generic;
 

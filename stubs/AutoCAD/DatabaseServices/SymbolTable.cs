@@ -1,6 +1,4 @@
-/* Stand-in for the CAD host's .NET API: DatabaseServices symbol tables (blocks, layers, registered applications) and their records.
- * A build for the real host references the host's own assemblies in its place.
- */
+/* Stand-in for the CAD host's .NET API: DatabaseServices symbol tables (blocks, layers, registered applications) and their records. */
 using System;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.Colors;

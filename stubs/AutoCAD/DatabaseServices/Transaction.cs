@@ -1,6 +1,5 @@
 /* Stand-in for the CAD host's .NET API: DatabaseServices.TransactionManager and Transaction, opening objects of the in-memory store.
  * Changes apply to the objects at once; Commit and Abort only end the transaction.
- * A build for the real host references the host's own assemblies in its place.
  */
 using System;
 

@@ -1,6 +1,5 @@
 /* Stand-in for the CAD host's .NET API: EditorInput.Editor, the user's prompts in a document.
  * The stand-in has no user to answer, so every prompt and drag answers Cancel.
- * A build for the real host references the host's own assemblies in its place.
  */
 using Autodesk.AutoCAD.Geometry;
 

@@ -1,9 +1,6 @@
 /* Stand-in for the CAD host's .NET API: EditorInput jigs, the drag loop in which the host asks a jig for input (Sampler)
  * and has it draw (WorldDraw). The stand-in's Editor.Drag answers Cancel without running that loop.
- * A build for the real host references the host's own assemblies in its place.
  */
-using Autodesk.AutoCAD.Geometry;
-
 namespace Autodesk.AutoCAD.EditorInput
 {
     public enum SamplerStatus
@@ -39,8 +36,6 @@ namespace Autodesk.AutoCAD.EditorInput
         }
 
         public UserInputControls UserInputControls { get; set; }
-
-        public bool UseBasePoint { get; set; }
     }
 
     public class JigPromptPointOptions : JigPromptOptions
@@ -57,7 +52,5 @@ namespace Autodesk.AutoCAD.EditorInput
             : base(message)
         {
         }
-
-        public Point3d BasePoint { get; set; }
     }
 }

@@ -1,8 +1,7 @@
 /* Stand-in for the CAD host's .NET API: EditorInput prompt options (message, keywords, base point, input controls).
- * A build for the real host references the host's own assemblies in its place.
+ * The stand-in's editor answers every prompt with Cancel, so it keeps neither message nor keywords.
  */
 using System;
-using System.Collections.Generic;
 using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.EditorInput
@@ -18,31 +17,26 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class KeywordCollection
     {
-        // The global names of the keywords that the prompt offers.
-        private readonly List<string> m_GlobalNames = new List<string>();
-
         public void Add(string globalName)
         {
-            m_GlobalNames.Add(globalName);
         }
 
         public void Add(string globalName, string localName, string displayName, bool visible, bool enabled)
         {
-            m_GlobalNames.Add(globalName);
         }
     }
 
     public abstract class PromptOptions
     {
-        // The text that the prompt shows.
-        private readonly string m_Message;
-
         protected PromptOptions(string message)
         {
-            m_Message = message;
         }
 
         public KeywordCollection Keywords { get; } = new KeywordCollection();
+
+        public Point3d BasePoint { get; set; }
+
+        public bool UseBasePoint { get; set; }
     }
 
     public class PromptSelectionOptions
@@ -60,10 +54,6 @@ namespace Autodesk.AutoCAD.EditorInput
             : base(message)
         {
         }
-
-        public Point3d BasePoint { get; set; }
-
-        public bool UseBasePoint { get; set; }
     }
 
     public class PromptDistanceOptions : PromptOptions
@@ -72,9 +62,5 @@ namespace Autodesk.AutoCAD.EditorInput
             : base(message)
         {
         }
-
-        public Point3d BasePoint { get; set; }
-
-        public bool UseBasePoint { get; set; }
     }
 }

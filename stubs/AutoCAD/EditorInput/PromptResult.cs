@@ -1,6 +1,4 @@
-/* Stand-in for the CAD host's .NET API: EditorInput prompt results (status, keyword text, value) and selection sets.
- * A build for the real host references the host's own assemblies in its place.
- */
+/* Stand-in for the CAD host's .NET API: EditorInput prompt results (status, keyword text, value) and selection sets. */
 using System.Collections;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;

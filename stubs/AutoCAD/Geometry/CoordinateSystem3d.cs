@@ -1,6 +1,4 @@
-/* Stand-in for the CAD host's .NET API: Geometry.CoordinateSystem3d, an origin and three axes.
- * A build for the real host references the host's own assemblies in its place.
- */
+/* Stand-in for the CAD host's .NET API: Geometry.CoordinateSystem3d, an origin and three axes. */
 namespace Autodesk.AutoCAD.Geometry
 {
     public struct CoordinateSystem3d

@@ -1,6 +1,4 @@
-/* Stand-in for the CAD host's .NET API: Geometry.Matrix3d, a 4x4 transform acting on column vectors.
- * A build for the real host references the host's own assemblies in its place.
- */
+/* Stand-in for the CAD host's .NET API: Geometry.Matrix3d, a 4x4 transform acting on column vectors. */
 using System;
 
 namespace Autodesk.AutoCAD.Geometry

@@ -1,6 +1,4 @@
-/* Stand-in for the CAD host's .NET API: Geometry.Point3d, a point in 3D space.
- * A build for the real host references the host's own assemblies in its place.
- */
+/* Stand-in for the CAD host's .NET API: Geometry.Point3d, a point in 3D space. */
 namespace Autodesk.AutoCAD.Geometry
 {
     public struct Point3d

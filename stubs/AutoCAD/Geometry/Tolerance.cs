@@ -1,6 +1,4 @@
-/* Stand-in for the CAD host's .NET API: Geometry.Tolerance, the distance under which two points count as equal.
- * A build for the real host references the host's own assemblies in its place.
- */
+/* Stand-in for the CAD host's .NET API: Geometry.Tolerance, the distance under which two points count as equal. */
 namespace Autodesk.AutoCAD.Geometry
 {
     public struct Tolerance

@@ -1,6 +1,4 @@
-/* Stand-in for the CAD host's .NET API: Geometry.Vector3d, a direction and length in 3D space.
- * A build for the real host references the host's own assemblies in its place.
- */
+/* Stand-in for the CAD host's .NET API: Geometry.Vector3d, a direction and length in 3D space. */
 using System;
 
 namespace Autodesk.AutoCAD.Geometry

@@ -1,6 +1,4 @@
-/* Stand-in for the CAD host's .NET API: GraphicsInterface.WorldDraw and WorldGeometry, what the host hands a jig to draw with.
- * A build for the real host references the host's own assemblies in its place.
- */
+/* Stand-in for the CAD host's .NET API: GraphicsInterface.WorldDraw and WorldGeometry, what the host hands a jig to draw with. */
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 

@@ -1,5 +1,5 @@
 /* Stand-in for the CAD host's ribbon API (Autodesk.Windows): the component manager, the ribbon, its tabs and panels,
- * kept as plain containers. A build for the real host references the host's own assemblies in its place.
+ * kept as plain containers.
  */
 using System;
 using System.Collections.ObjectModel;
@@ -8,11 +8,6 @@ namespace Autodesk.Windows
 {
     public class RibbonItemEventArgs : EventArgs
     {
-        public RibbonItemEventArgs(RibbonItem item)
-        {
-            Item = item;
-        }
-
         public RibbonItem Item { get; }
     }
 

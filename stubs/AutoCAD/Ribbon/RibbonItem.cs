@@ -1,5 +1,5 @@
 /* Stand-in for the CAD host's ribbon API (Autodesk.Windows): ribbon items, buttons, split buttons and tool tips,
- * kept as plain containers. A build for the real host references the host's own assemblies in its place.
+ * kept as plain containers.
  */
 using System.Collections.ObjectModel;
 using System.Windows.Controls;

@@ -1,5 +1,5 @@
 /* Stand-in for the CAD host's .NET API: Runtime.IExtensionApplication and the attributes by which the host finds
- * a plug-in's entry class and its commands. A build for the real host references the host's own assemblies in its place.
+ * a plug-in's entry class and its commands.
  */
 using System;
 
@@ -18,10 +18,7 @@ namespace Autodesk.AutoCAD.Runtime
     {
         public ExtensionApplicationAttribute(Type type)
         {
-            Type = type;
         }
-
-        public Type Type { get; }
     }
 
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
@@ -29,9 +26,6 @@ namespace Autodesk.AutoCAD.Runtime
     {
         public CommandMethodAttribute(string globalName)
         {
-            GlobalName = globalName;
         }
-
-        public string GlobalName { get; }
     }
 }

@@ -1,6 +1,4 @@
-/* Stand-in for the CAD host's .NET API: Windows.PaletteSet, a dockable window of named palettes, kept as a plain container.
- * A build for the real host references the host's own assemblies in its place.
- */
+/* Stand-in for the CAD host's .NET API: Windows.PaletteSet, a dockable window of named palettes, kept as a plain container. */
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;
@@ -20,12 +18,10 @@ namespace Autodesk.AutoCAD.Windows
 
     public class PaletteSet
     {
-        private readonly string m_Name;
         private readonly List<KeyValuePair<string, Visual>> m_Palettes = new List<KeyValuePair<string, Visual>>();
 
         public PaletteSet(string name)
         {
-            m_Name = name;
         }
 
         public event EventHandler<PaletteActivatedEventArgs> PaletteActivated;

@@ -39,6 +39,7 @@ namespace Brarania.AddinApplication
 
         public void Initialize()
         {
+            AppDomain.CurrentDomain.AssemblyResolve += ResolveResourceReader;
             Autodesk.AutoCAD.ApplicationServices.DocumentCollection docs = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
             docs.DocumentActivated += DocumentActivated;
             docs.DocumentCreated += DocumentCreated;
@@ -47,6 +48,20 @@ namespace Brarania.AddinApplication
                 UpdateRibbon();
             }
             ComponentManager.ItemInitialized += ComponentManagerItemInitialized;
+        }
+
+        /// <summary>
+        /// The ribbon's bitmaps are embedded with the reader of System.Resources.Extensions, named at
+        /// version 4.0.0.0; the host has no binding redirect, so the copy beside the add-in is given.
+        /// </summary>
+        private static System.Reflection.Assembly ResolveResourceReader(object sender, ResolveEventArgs args)
+        {
+            if (new System.Reflection.AssemblyName(args.Name).Name != "System.Resources.Extensions")
+            {
+                return null;
+            }
+            return System.Reflection.Assembly.LoadFrom(System.IO.Path.Combine(
+                System.IO.Path.GetDirectoryName(typeof(BraraniaAddinApplication).Assembly.Location), "System.Resources.Extensions.dll"));
         }
 
         public void Terminate()

@@ -594,26 +594,26 @@ namespace Brarania.Application.ViewModels
             // Krav med holen på midten behöver undantas
             if (mCurrentHood.ProductCode.ToUpper().StartsWith("AK"))
             {
-                m_hoodBuildInfo.Hole1 = null;
-                m_hoodBuildInfo.Hole2 = null;
-                m_hoodBuildInfo.Hole3 = null;
-                m_hoodBuildInfo.Hole4 = null;
+                m_hoodBuildInfo.Hole1 = new Hole();
+                m_hoodBuildInfo.Hole2 = new Hole();
+                m_hoodBuildInfo.Hole3 = new Hole();
+                m_hoodBuildInfo.Hole4 = new Hole();
             }
             mCurrentHood.hoodBuildInfo = Utils.DeepClone<HoodBuildInfo>(hoodBuildInfo);
             serv.QpdServiceImpl.ExportQpdProductToAutocad<Hood, Hood>(mCurrentHood, new BraraniaSelializer<Hood>(), this.OldDeviceHandle);
-            m_hoodBuildInfo.Hole1 = null;
-            m_hoodBuildInfo.Hole2 = null;
-            m_hoodBuildInfo.Hole3 = null;
-            m_hoodBuildInfo.Hole4 = null;
+            m_hoodBuildInfo.Hole1 = new Hole();
+            m_hoodBuildInfo.Hole2 = new Hole();
+            m_hoodBuildInfo.Hole3 = new Hole();
+            m_hoodBuildInfo.Hole4 = new Hole();
             OldDeviceHandle = null;
         }
 
         public void CancelUpdate(object parameter)
         {
-            m_hoodBuildInfo.Hole1 = null;
-            m_hoodBuildInfo.Hole2 = null;
-            m_hoodBuildInfo.Hole3 = null;
-            m_hoodBuildInfo.Hole4 = null;
+            m_hoodBuildInfo.Hole1 = new Hole();
+            m_hoodBuildInfo.Hole2 = new Hole();
+            m_hoodBuildInfo.Hole3 = new Hole();
+            m_hoodBuildInfo.Hole4 = new Hole();
             OldDeviceHandle = null;
         }
 

@@ -277,7 +277,7 @@ namespace Brarania.Application.ViewModels
 				if (value != m_ExtractSystems)
 				{
 					m_ExtractSystems = value;
-					OnPropertyChanged("SupplySystems");
+					OnPropertyChanged("ExtractSystems");
 					OnPropertyChanged("EnableAddHoodButton");
 				}
 			}

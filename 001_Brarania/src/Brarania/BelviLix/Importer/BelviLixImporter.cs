@@ -55,6 +55,7 @@ namespace Brarania.BelviLix.Importer
             foreach (QPDProduct product in package.products)
             {
                 product.Position = product.Position + lift;
+                product.InfoTextId = null;
                 DeviceInfo device = product as DeviceInfo;
                 string handle = device != null ? CreateDevice(device, importInfo) : CreateCustomObject(product);
                 handles.Add(handle);
@@ -116,7 +117,7 @@ namespace Brarania.BelviLix.Importer
             string fileName = Guid.NewGuid().ToString();
             Directory.CreateDirectory(folder);
 
-            QdpServerProductExporter exporter = new QdpServerProductExporter(InstallationInfo.GetInstance().GetDatabaseFilePath());
+            QdpServerProductExporter exporter = new QdpServerProductExporter(InstallationInfo.GetInstance().GetDatabaseFilePath() + "\\");
             if (!exporter.ExportProductFamily(family, folder, fileName))
             {
                 throw new CustomException("The product family of " + device.ProductCode + " could not be exported.");
