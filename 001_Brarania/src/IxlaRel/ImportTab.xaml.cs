@@ -1,5 +1,6 @@
 /*
- * Loads the import panel's markup, which creates its own ImportViewModel; it handles no events.
+ * Loads the import panel's markup, which creates its own ImportViewModel. A chosen system is written
+ * into ImportInfo, which raises no change notice, so the Import button's state is read again then.
  */
 using System.Windows.Controls;
 
@@ -10,6 +11,11 @@ namespace IxlaRel
         public ImportTab()
         {
             InitializeComponent();
+        }
+
+        private void OnSystemChanged(object sender, SelectionChangedEventArgs e)
+        {
+            importButton.GetBindingExpression(IsEnabledProperty).UpdateTarget();
         }
     }
 }

@@ -70,7 +70,8 @@ namespace Brarania.BelviLix.Importer
                 }
             }
 
-            if (JigglerUtils.Jigg(handles, reference.Position) != JigglerUtils.JigglingResult.JigglingResultOk)
+            // The drag places the layout at Z = 0, so its base is at Z = 0 too and the lift stays.
+            if (JigglerUtils.Jigg(handles, new Point3D(reference.Position.X, reference.Position.Y, 0)) != JigglerUtils.JigglingResult.JigglingResultOk)
             {
                 MagiComUtils.ErasePart(handles);
             }
