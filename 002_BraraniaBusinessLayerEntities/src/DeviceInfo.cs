@@ -158,15 +158,15 @@ namespace Brarania.BusinessLayerEntities
             // Is the text location over 90 degree rotation?
             if (angle > 90 || (Math.Abs(angle - 90) < 0.01 && Direction.Y < 0.01))
             {
+                if (ProductCode.ToLower().Contains("cyklo") || ProductCode.ToLower().Contains("fhv-"))
+                {
+                    info_text_distance = 100.0;
+                }
                 // Move the text to south
                 target = new Autodesk.AutoCAD.Geometry.Point3d(
                     x - 200.0,
                     y - info_text_distance,
                     z + 100.0);
-                if (ProductCode.ToLower().Contains("cyklo") || ProductCode.ToLower().Contains("fhv-"))
-                {
-                    info_text_distance = 100.0;
-                }
             }
             if (Airside == eAirSide.Extract)
             {

@@ -33,7 +33,8 @@ namespace Brarania.BusinessLayerEntities
         /// <param name="error"></param>
         public void AddError(Exception error)
         {
-            Errors.Add(error);
+            lock (lockker)
+                Errors.Add(error);
             if (ShowErrorOnAdding())
                 lock (lockker)
                 {

@@ -43,7 +43,7 @@ namespace Brarania.BusinessLayerEntities
                     hoodBuildInfo.Top.hasJackect ? 1 : 0, hoodBuildInfo.RightSide.hasJackect ? 1 : 0, hoodBuildInfo.RightHorizontalSide.hasJackect ? 1 : 0, hoodBuildInfo.RightVerticalSide.hasJackect ? 1 : 0, 
                     hoodBuildInfo.Bottom.hasJackect ? 1 : 0, hoodBuildInfo.LeftSide.hasJackect ? 1 : 0));             
             }
-            else if (ProductCode.EndsWith("-T") && !ProductCode.ToUpper().EndsWith("EVAC-T"))
+            else if (IsTShaped())
             {
                 ret.Append(string.Format("L={0};H={1};", hoodBuildInfo.LengthExtra.GetValue(LengthUnits.mm), hoodBuildInfo.Height.GetValue(LengthUnits.mm)));
                 ret.Append(string.Format("LT={0};WTR={1};WTL={2};WB={3};", hoodBuildInfo.Width.GetValue(LengthUnits.mm), hoodBuildInfo.WidthRight.GetValue(LengthUnits.mm), hoodBuildInfo.WidthLeft.GetValue(LengthUnits.mm), 

@@ -70,7 +70,7 @@ namespace Brarania.BusinessLayerEntities
 
 			if (hood.ProductCode.ToUpper().StartsWith("EVAC-"))
 			{
-				indexRightDash = hood.ProductCode.Substring(6).IndexOf('-');
+				indexRightDash = hood.ProductCode.IndexOf('-', 6);
 			}
 			if (indexRightDash > 0)
 			{

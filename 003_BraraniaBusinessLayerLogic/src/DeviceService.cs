@@ -31,20 +31,20 @@ namespace Brarania.BusinessLayerLogic
             devicesFamiliesList.ForEach(item => item.Airside = airside);
 
             return devicesFamiliesList
-                .OrderBy(d => d.ProductCode == "RV")
-                .ThenBy(d => d.ProductCode == "RH")
-                .ThenBy(d => d.ProductCode == "FHC-5025-Circular")
-                .ThenBy(d => d.ProductCode == "FHC-5025-Rect")
-                .ThenBy(d => d.ProductCode == "FHC-5050-Circular")
-                .ThenBy(d => d.ProductCode == "FHC-5050-Rect")
-                .ThenBy(d => d.ProductCode == "FHV-5025-Circular")
-                .ThenBy(d => d.ProductCode == "FHV-5025-Rect")
-                .ThenBy(d => d.ProductCode == "FHV-5050-Circular")
-                .ThenBy(d => d.ProductCode == "FHV-5050-Rect")
-                .ThenBy(d => d.ProductCode == "Exhaust spigot")
-                .ThenBy(d => d.ProductCode == "UV Safe Cyklotec")
-                .ThenBy(d => d.ProductCode == "Cyklotec")
-                .ThenBy(d => d.ProductCode == "Extract air grille")
+                .OrderByDescending(d => d.ProductCode == "RV")
+                .ThenByDescending(d => d.ProductCode == "RH")
+                .ThenByDescending(d => d.ProductCode == "FHC-5025-Circular")
+                .ThenByDescending(d => d.ProductCode == "FHC-5025-Rect")
+                .ThenByDescending(d => d.ProductCode == "FHC-5050-Circular")
+                .ThenByDescending(d => d.ProductCode == "FHC-5050-Rect")
+                .ThenByDescending(d => d.ProductCode == "FHV-5025-Circular")
+                .ThenByDescending(d => d.ProductCode == "FHV-5025-Rect")
+                .ThenByDescending(d => d.ProductCode == "FHV-5050-Circular")
+                .ThenByDescending(d => d.ProductCode == "FHV-5050-Rect")
+                .ThenByDescending(d => d.ProductCode == "Exhaust spigot")
+                .ThenByDescending(d => d.ProductCode == "UV Safe Cyklotec")
+                .ThenByDescending(d => d.ProductCode == "Cyklotec")
+                .ThenByDescending(d => d.ProductCode == "Extract air grille")
                 .ToList();
         }
 

@@ -97,12 +97,12 @@ namespace Brarania.BusinessLayerLogic
                     writer.Flush();
                     writer.Close();
                     fs.Close();
-                    m_ErrorHandler.AddError(new System.Exception(String.Format("ProductPackageService::SaveToFile(): {0} objects saved to the file {1}", serializedObjects.Count, filePath)));
+                    Log.Info(String.Format("ProductPackageService::SaveToFile(): {0} objects saved to the file {1}", serializedObjects.Count, filePath));
                 }
             }
             catch (System.Exception)
             {
-                m_ErrorHandler.AddError(new System.Exception(String.Format("File cannot be saved to {0}", filePath)));
+                m_ErrorHandler.AddError(new CustomException(String.Format("File cannot be saved to {0}", filePath)));
             }
         }
 
@@ -134,7 +134,7 @@ namespace Brarania.BusinessLayerLogic
                     }
 
                     fs.Close();
-                    m_ErrorHandler.AddError(new System.Exception(String.Format("ProductPackageService::GetPackageFromFile(): {0} objects loaded from the file {1}", package.products.Count, filePath)));
+                    Log.Info(String.Format("ProductPackageService::GetPackageFromFile(): {0} objects loaded from the file {1}", package.products.Count, filePath));
                 }
             }
             catch (System.Exception e)

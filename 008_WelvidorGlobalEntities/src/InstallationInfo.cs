@@ -2,7 +2,8 @@
  * Finds the running program's folder and the plugin data folder, and reads the running
  * executable's bitness from its file header. One lazily created instance is shared by all callers.
  * Every method gets its paths from GetEntryApplicationPath, which tries the entry assembly, then
- * the calling assembly, then a fixed path.
+ * the calling assembly, then a fixed path; in an unmanaged host (no entry assembly) the bitness is
+ * read from the process's executable instead.
  */
 using System;
 using System.IO;
@@ -78,7 +79,7 @@ namespace Welvidor.GlobalEntities
         /// </summary>
         public ushort GetPEArchitecture()
         {
-            string filePath = GetEntryApplicationPath();
+            string filePath = Assembly.GetEntryAssembly() == null ? System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName : GetEntryApplicationPath();
 
             ushort architecture = 0;
             try

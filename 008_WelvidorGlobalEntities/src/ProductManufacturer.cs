@@ -24,8 +24,7 @@ namespace Welvidor.GlobalEntities
 
         public override int GetHashCode()
         {
-            // Name must be non-null before hashing, or this throws.
-            return this.Name.GetHashCode();
+            return this.Name == null ? 0 : this.Name.GetHashCode();
         }
     }
 }

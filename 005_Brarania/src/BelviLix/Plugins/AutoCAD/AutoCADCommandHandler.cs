@@ -20,7 +20,7 @@ namespace BelviLix.Plugins.AutoCAD
         public void Execute(object parameter)
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            if (parameter is RibbonButton)
+            if (doc != null && parameter is RibbonButton)
             {
                 RibbonButton button = parameter as RibbonButton;
                 doc.SendStringToExecute(((RibbonCommandItem)button).CommandParameter + " ", true, false, false);
