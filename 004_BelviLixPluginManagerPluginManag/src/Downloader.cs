@@ -45,15 +45,16 @@ namespace BelviLix.PluginManager.PluginManagerLib
                     }
                     FilePath = filePath;
 
-                    Stream source = webClient.OpenRead(pack.URL);
-                    FileStream target = File.Open(filePath, FileMode.Create);
+                    using (Stream source = webClient.OpenRead(pack.URL))
+                    using (FileStream target = File.Open(filePath, FileMode.Create))
+                    {
+                        fileSize = pack.FileSize;
 
-                    fileSize = pack.FileSize;
-                    
-                    StreamCopy(source, target);
-                    source.Close();
-                    target.Flush();
-                    target.Close();
+                        StreamCopy(source, target);
+                        source.Close();
+                        target.Flush();
+                        target.Close();
+                    }
 
                     FileInfo fileInfo = new FileInfo(filePath);
 

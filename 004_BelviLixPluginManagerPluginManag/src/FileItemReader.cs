@@ -27,6 +27,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
         {
             List<FileItem> list = new List<FileItem>();
             IList<string> files = null;
+            items = new Dictionary<string, FileItem>();
 
             try
             {
@@ -104,7 +105,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
                                         {
                                             item.UpdateMode = reader.ReadElementContentAsString().Trim();
                                         }
-                                        if (item.UpdateMode.ToLower().Equals("no"))
+                                        if (item.UpdateMode != null && item.UpdateMode.ToLower().Equals("no"))
                                         {
                                             items.Add(key, item);
                                         }

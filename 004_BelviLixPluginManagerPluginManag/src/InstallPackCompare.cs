@@ -160,11 +160,11 @@ namespace BelviLix.PluginManager.PluginManagerLib
             }
             else
             {
-                if (plugin.CpuArchitecture.Equals("32-bit"))
+                if ("32-bit".Equals(plugin.CpuArchitecture))
                 {
                     cpuCompatible = true;
                 }
-                if (plugin.CpuArchitecture.Equals("All"))
+                if ("All".Equals(plugin.CpuArchitecture))
                 {
                     cpuCompatible = true;
                 }
@@ -188,7 +188,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
                     }
                     if (programIsKnown)
                     {
-                        versionCompatible = VersionMatch(programVersion);
+                        versionCompatible |= VersionMatch(programVersion);
                     }
                 }
             }
@@ -223,7 +223,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
 
                     if (programIsKnown)
                     {
-                        retVal = VersionMatch(programVersion);
+                        retVal |= VersionMatch(programVersion);
                     }
                 }
             }
@@ -335,8 +335,12 @@ namespace BelviLix.PluginManager.PluginManagerLib
                     majorVersion = int.Parse(stringMajorVersion);
                     minormajorVersion = int.Parse(stringMinorVersion);
                 }
+                else
+                {
+                    majorVersion = int.Parse(SelectedProgramVersion);
+                }
             }
-            if (majorVersion == 0 || minormajorVersion == 0) // No valid version to compare against was found. Don't show it.
+            if (majorVersion == 0) // No valid version to compare against was found. Don't show it.
             {
                 return false;
             }
@@ -367,6 +371,10 @@ namespace BelviLix.PluginManager.PluginManagerLib
                     {
                         retVal = true;
                     }
+                }
+                else if (int.Parse(version.ProgramMinVersion) <= majorVersion)
+                {
+                    retVal = true;
                 }
             }
 

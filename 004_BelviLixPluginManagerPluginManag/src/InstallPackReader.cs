@@ -32,9 +32,15 @@ namespace BelviLix.PluginManager.PluginManagerLib
                     throw new ApplicationException(Resources.CanNotGetRequiredDataFromServer, ex);
                 }
 
-                foreach (InstallPack plugin in productsArray.products)
-                    plugins.Add(PluginUpdateConversion(plugin));
-                st.Close();
+                try
+                {
+                    foreach (InstallPack plugin in productsArray.products)
+                        plugins.Add(PluginUpdateConversion(plugin));
+                }
+                finally
+                {
+                    st.Close();
+                }
             }
 
             return plugins;

@@ -146,7 +146,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
                     if (reader.ReadToNextSibling("URL"))
                     {
                         url = reader.ReadElementContentAsString().Trim();
-                        list.Add(listname, Utility.HttpUrlDecode(url));
+                        list[listname] = Utility.HttpUrlDecode(url);
                     }
                 }
             }

@@ -160,12 +160,14 @@ namespace BelviLix.PluginManager.PluginManagerLib
                         String filename = Path.GetFileName(fileUpdate.Name);
 
                         //Copy remote file to local file
-                        Stream ss = webClient.OpenRead(fileUpdate.URL);
-                        FileStream fs = File.Open(localfile, FileMode.Append);
-                        Utility.StreamCopy(ss, fs);
-                        ss.Close();
-                        fs.Flush();
-                        fs.Close();
+                        using (Stream ss = webClient.OpenRead(fileUpdate.URL))
+                        using (FileStream fs = File.Open(localfile, FileMode.Append))
+                        {
+                            Utility.StreamCopy(ss, fs);
+                            ss.Close();
+                            fs.Flush();
+                            fs.Close();
+                        }
 
                         //Add 12 hours to date because otherwise file can appear older
                         //depending in timezone used
@@ -221,6 +223,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
                                                     }
                                                     catch
                                                     {
+                                                        curr.UpdateMode = "No";
                                                     }
                                                 }
                                                 else
@@ -580,8 +583,12 @@ namespace BelviLix.PluginManager.PluginManagerLib
                     mainversion = Int32.Parse(main);
                     subversion = Int32.Parse(sub);
                 }
+                else
+                {
+                    mainversion = Int32.Parse(this.SelectedProgramVersion);
+                }
             }
-            if (mainversion == 0 || subversion == 0)
+            if (mainversion == 0)
             {
                 return false;
             }
@@ -607,6 +614,10 @@ namespace BelviLix.PluginManager.PluginManagerLib
                     {
                         match = true;
                     }
+                }
+                else if (Int32.Parse(version.ProgramMinVersion) <= mainversion)
+                {
+                    match = true;
                 }
             }
             if (!String.IsNullOrEmpty(version.ProgramMaxVersion))

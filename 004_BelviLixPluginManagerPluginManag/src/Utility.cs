@@ -53,6 +53,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
             {
                 if (urlArray[indx] == '%')
                 {
+                    resultArray[conv++] = '%';
                     if (indx + 2 < url.Length)
                     {
                         char ch1 = urlArray[indx + 1];
@@ -66,7 +67,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
                         if ((v1 >= 0) && (v2 >= 0))
                         {
                             v1 = v1 + v2;
-                            resultArray[conv++] = (char)v1;
+                            resultArray[conv - 1] = (char)v1;
                             indx = indx + 2;
                         }
                     }

@@ -61,6 +61,22 @@ namespace Brarania.Tests.PluginManager
             Assert.Equal((content == "product" ? Resources.CanNotFindProductDatabasePath : Resources.CanNotFindSymbolsPath) + suffix, ex.Message);
         }
 
+        [Theory]
+        [InlineData("2020.0")]
+        [InlineData("2020")]
+        public void CompareUpdatesTakesYearVersions(string version)
+        {
+            using (var album = new TempDir())
+            using (var remote = new TempDir())
+            {
+                UpdateCompare compare = Compare("product", "databases", album, remote.Url("list.xml", Files(
+                    File("since.qpd", E("Programs", Program("mcaca", "2019.1"))), File("year.qpd", E("Programs", Program("mcaca", "2020"))))));
+                compare.SelectedProgramVersion = version;
+                compare.CompareUpdates();
+                Assert.Equal(new[] { "since.qpd", "year.qpd" }, compare.FileNewOnes.Keys);
+            }
+        }
+
         [Fact]
         public void DownloadUpdateStoresTheFileAndUpdateInfoRemembersIt()
         {
@@ -164,6 +180,11 @@ namespace Brarania.Tests.PluginManager
                 Assert.Equal(Resources.DownloadedFileSizeZero, downloader.LastError);
                 Assert.False(downloader.Download(new InstallPack { FileName = "c.msi", URL = url + ".none" }, dir.Path));
                 Assert.NotEqual(Resources.DownloadedFileSizeZero, downloader.LastError);
+
+                // A copy that fails part way leaves the target file closed.
+                var failing = new Downloader { ProgressListener = new Progress { Fail = true } };
+                Assert.False(failing.Download(new InstallPack { FileName = "d.msi", URL = url }, dir.Path));
+                Assert.False(Utility.IsFileLocked(new FileInfo(failing.FilePath)));
             }
         }
 
@@ -194,9 +215,14 @@ namespace Brarania.Tests.PluginManager
         sealed class Progress : IDownloadProgressListener
         {
             public readonly List<long> Reports = new List<long>();
+            public bool Fail;
 
             public void CurrentProgressStatus(long downloaded)
             {
+                if (Fail)
+                {
+                    throw new IOException("Connection lost");
+                }
                 Reports.Add(downloaded);
             }
         }

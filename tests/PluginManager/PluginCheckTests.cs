@@ -112,6 +112,22 @@ namespace Brarania.Tests.PluginManager
             Assert.Equal("Swedish", Assert.Single(compare.UpdatedPlugins).PluginName);
         }
 
+        [Theory]
+        [InlineData("2020.5")]
+        [InlineData("2020.0")]
+        [InlineData("2020")]
+        public void ChecksTakeYearVersionsAndAnyMatchingProgramEntry(string version)
+        {
+            string list = Packs(
+                Pack("{33333333-0000-4000-8000-000000000001}", "SinceYear", "All", Strings("Disciplines", "Ventilation"),
+                    E("Programs", Program("mcaca", "2019"))),
+                Pack("{33333333-0000-4000-8000-000000000002}", "TwoRanges", "All", Strings("Disciplines", "Ventilation"),
+                    E("Programs", Program("mcaca", "2019.1", "2020.9"), Program("mcaca", "2021.1"))));
+            string[] both = { "SinceYear", "TwoRanges" };
+            Assert.Equal(both, Check("plugins", list, c => c.CheckPlugins(), null, version).AvailablePlugins.Select(p => p.PluginName));
+            Assert.Equal(both, Check("localizations", list, c => c.CheckLocalizations(), null, version).AvailablePlugins.Select(p => p.PluginName));
+        }
+
         [Fact]
         public void CheckPluginsReportsAMalformedList()
         {
@@ -125,7 +141,8 @@ namespace Brarania.Tests.PluginManager
         }
 
         /// <summary>Runs a check for mcaca 2020.5 and the Ventilation discipline (unless given) with A and B installed.</summary>
-        static InstallPackCompare Check(string listName, string list, Action<InstallPackCompare> check, IList<string> disciplines = null)
+        static InstallPackCompare Check(string listName, string list, Action<InstallPackCompare> check, IList<string> disciplines = null,
+            string version = "2020.5")
         {
             using (var dir = new TempDir())
             using (new RegScope(UninstallKey + "\\" + InstalledA))
@@ -134,7 +151,7 @@ namespace Brarania.Tests.PluginManager
                 var compare = new InstallPackCompare
                 {
                     SelectedProgram = "mcaca",
-                    SelectedProgramVersion = "2020.5",
+                    SelectedProgramVersion = version,
                     Disciplines = disciplines ?? new List<string> { "Ventilation" },
                     Location = new Location
                     {
