@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace Welvidor.PluginService
 {
@@ -33,8 +34,10 @@ namespace Welvidor.PluginService
             var converter = TypeDescriptor.GetConverter(typeof(T));
             if (converter != null)
             {
-                // We have a converter for type T -- use it to convert the string to the returned type.
-                return (T)converter.ConvertFromString(attValue);
+                // An empty attribute gives the default value, if there is one.
+                if (string.IsNullOrEmpty(attValue) && _default_value != null) return _default_value;
+                // We have a converter for type T -- use it to convert the culture-invariant string to the returned type.
+                return (T)converter.ConvertFromInvariantString(attValue);
             }
             else
             {
@@ -67,7 +70,7 @@ namespace Welvidor.PluginService
             }
             else
             {
-                MagiCom.GetInstance().SetPartAtt(_handle, _name, _value.ToString());
+                MagiCom.GetInstance().SetPartAtt(_handle, _name, Convert.ToString(_value, CultureInfo.InvariantCulture));
 
             }
         }
@@ -107,10 +110,14 @@ namespace Welvidor.PluginService
         public static void BinVariableSetData(int ivar, string filename)
         {
             FileStream fs = System.IO.File.OpenRead(filename);
-
-            BinVariableSetData(ivar, fs);
-
-            fs.Close();
+            try
+            {
+                BinVariableSetData(ivar, fs);
+            }
+            finally
+            {
+                fs.Close();
+            }
         }
 
         public static void BinVariableFree(int ivar)
@@ -130,7 +137,7 @@ namespace Welvidor.PluginService
         public static SortedSet<string> GetPackageList(string mainPartHandle)
         {
             List<string> partHandleList = new List<string>();
-            partHandleList.AddRange(GetPartAttribute(mainPartHandle, "/Part/Package/PartList", "").Split(' ').ToList());
+            partHandleList.AddRange(GetPartAttribute(mainPartHandle, "/Part/Package/PartList", "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList());
 
             SortedSet<string> packageHandleSet = new SortedSet<string>();
             partHandleList.ForEach(i => packageHandleSet.Add(i));

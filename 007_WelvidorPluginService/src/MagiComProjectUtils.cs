@@ -14,7 +14,7 @@ namespace Welvidor.PluginService
 
         public static void DisablePagiCADProjectFileAccessChecks()
         {
-            MagiComAttributeUtils.SetPartAtt<int>("", "/dwg/flag/noPrjFileAccessCheck", 0);
+            MagiComAttributeUtils.SetPartAtt<int>("", "/dwg/flag/noPrjFileAccessCheck", 1);
         }
 
         /// <summary>

@@ -19,6 +19,7 @@ namespace Welvidor.PluginService
 
             geometry.setRenderBkgColor(r, g, b);
             geometry.setDimtextColor(0, 0, 0);
+            setDirectionAndAdjustDimLines(geometry, viewD);
 
             bool success = true;
             if(typeof(T) == typeof(string))

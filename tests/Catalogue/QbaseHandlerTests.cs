@@ -88,5 +88,27 @@ namespace Brarania.Tests.Catalogue
             Assert.Equal(new[] { "ES-125+1-2", "ES-125+2-3" }, Read(temp, Family, "ES", db => { string[] s = null; db.getStrArray(aid.SIZELIST_, ref s); return s; }));
             Assert.Equal(new byte[] { 1, 2, 3 }, Read(temp, QModel, "es.qmd", db => { MemoryStream s = null; db.getAttachment(ref s); return s.ToArray(); }));
         }
+
+        [Fact]
+        public void AVariantIsAddedToATempDatabaseOfAnotherFamily()
+        {
+            string temp = Path.Combine(folder, "temp.qbs");
+            CQbaseFile db = new CQbaseFile();
+            db.openDatabase("", temp, true);
+            Save(db, Family, "XS", () => db.setStrArray(aid.SIZELIST_, new[] { "XS-100+1-2" }));
+            db.closeDatabase();
+
+            handler.AddExhaustSpigotToTempDB(temp, "ES-DATA", "ES", "ES-125", "ES-125+1-2");
+
+            Assert.Equal(new[] { "ES-125+1-2" }, Read(temp, Family, "ES", d => { string[] s = null; d.getStrArray(aid.SIZELIST_, ref s); return s; }));
+            Assert.Equal(new byte[] { 1, 2, 3 }, Read(temp, QModel, "es.qmd", d => { MemoryStream s = null; d.getAttachment(ref s); return s.ToArray(); }));
+        }
+
+        [Fact]
+        public void AFailureInBuildingTheTempDatabaseIsReported()
+        {
+            string temp = Path.Combine(folder, "missing", "temp.qbs");
+            Assert.ThrowsAny<IOException>(() => handler.AddExhaustSpigotToTempDB(temp, "ES-DATA", "ES", "ES-125", "ES-125+1-2"));
+        }
     }
 }

@@ -76,13 +76,15 @@ namespace Welvidor.PluginService.QpdServer
             }
             catch (System.Exception e)
             {
-
+                qbase.closeDatabase();
+                throw;
             }
 
         }
 
         public void AddExhaustSpigotToTempDB(string tempDBPath, string exhaustSpigotDataRecID, string CopyFromFamilyID, string CopyFromRecordID, string CopyToRecordID)
         {
+            CQbaseFile newDB = new CQbaseFile();
             try
             {
 
@@ -92,8 +94,6 @@ namespace Welvidor.PluginService.QpdServer
 
                     if (bFound)
                     {
-                        CQbaseFile newDB = new CQbaseFile();
-
                         bool create = true;
                         if (File.Exists(tempDBPath))
                             create = false;
@@ -104,8 +104,8 @@ namespace Welvidor.PluginService.QpdServer
 
                         List<string> productsInFamily = new List<string>();
 
-                        //Copy Family
-                        if (create)
+                        //Copy Family (also into a temp database made for another family)
+                        if (create || !newDB.fetchEqualRec(ProdFamilyIDKey, CopyFromFamilyID))
                         {
                             CopyFamily(CopyFromFamilyID, ref bFound, newDB, ref copyToRecord);
                         }
@@ -136,7 +136,9 @@ namespace Welvidor.PluginService.QpdServer
             }
             catch (System.Exception e)
             {
-
+                newDB.closeDatabase();
+                qbase.closeDatabase();
+                throw;
             }
         }
 
