@@ -43,6 +43,11 @@ namespace Welvidor.PluginService
                     ent.Direction = direction;
                     ent.Width = width;
                     ent.TextHeight = defaultTextHeight;
+                    TextStyleTable tst = tr.GetObject(db.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
+                    if (tst.Has(styleName))
+                    {
+                        ent.TextStyleId = tst[styleName];
+                    }
                     ent.LineWeight = LineWeight.ByLayer;
                     ent.Contents = text;
                     ent.SetLayerId(db.Clayer, true);
@@ -137,12 +142,14 @@ namespace Welvidor.PluginService
                         catch (System.Exception)
                         {
                             t.Abort();
+                            retVal = SelectObjectsRetVal.Error;
                         }
                     }
                 }
             }
             catch (System.Exception)
             {
+                retVal = SelectObjectsRetVal.Error;
             }
 
             return set;
@@ -200,7 +207,7 @@ namespace Welvidor.PluginService
                     }
                     catch (System.Exception ex)
                     {
-                        new CustomException(ex.ToString());
+                        throw new CustomException(ex.ToString());
                     }
                     finally
                     {
@@ -210,7 +217,7 @@ namespace Welvidor.PluginService
             }
             catch (System.Exception ex)
             {
-                new CustomException(ex.ToString());
+                throw ex as CustomException ?? new CustomException(ex.ToString());
             }
             return xdataBuf.ToString();
         }
@@ -233,7 +240,7 @@ namespace Welvidor.PluginService
 
                             ResultBuffer buf = new ResultBuffer(new TypedValue(1001, AppName));
 
-                            int splitLength = 32768 - StringName.Length - 2 - 4;
+                            int splitLength = 255 - StringName.Length - 2 - 4;
                             int length = 1 + ((StringValue.Length % splitLength) == 0 ? StringValue.Length / splitLength : StringValue.Length / splitLength + 1);
                             for (int i = 1; i < length; i++)
                             {
@@ -254,14 +261,14 @@ namespace Welvidor.PluginService
                         catch (System.Exception ex)
                         {
                             t.Abort();
-                            new CustomException(ex.ToString());
+                            throw new CustomException(ex.ToString());
                         }
                     }
                 }
             }
             catch (System.Exception ex)
             {
-                new CustomException(ex.ToString());
+                throw ex as CustomException ?? new CustomException(ex.ToString());
             }
         }
 

@@ -17,7 +17,7 @@ namespace Welvidor.PluginService
             JigglerActionScale = 4
         };
 
-        double mScaleDimension = 0;
+        double mScaleDimension = 1;
         double mRotationAngle = 0;
         bool mPositionSelected = false;
         bool mScaleSelected = false;
@@ -35,7 +35,7 @@ namespace Welvidor.PluginService
         public Jiggler(Point3d StartPoint, bool positionEntity, bool scaleEntity, bool rotateEntity)
         {
             mBasePointBeforeSelection = StartPoint;
-            mDisplacementPoint = StartPoint.TransformBy(UCS);
+            mDisplacementPoint = StartPoint;
             mPositionFeature = positionEntity;
 			mScaleFeature = scaleEntity;
             mRotateFeature = rotateEntity;
@@ -197,8 +197,8 @@ namespace Welvidor.PluginService
 
         protected SamplerStatus SamplerActionScale(Autodesk.AutoCAD.EditorInput.JigPrompts prompts)
         {
-            JigPromptAngleOptions jigOpts =
-               new JigPromptAngleOptions("\nScale:");
+            JigPromptDistanceOptions jigOpts =
+               new JigPromptDistanceOptions("\nScale:");
 
             if (mPositionFeature)
             {
@@ -228,7 +228,7 @@ namespace Welvidor.PluginService
             jigOpts.UseBasePoint = true;
 
 
-            PromptDoubleResult res = prompts.AcquireAngle(jigOpts);
+            PromptDoubleResult res = prompts.AcquireDistance(jigOpts);
 
             // Check if the user supplied keyword and switch
             if (res.Status == PromptStatus.Keyword)
@@ -450,7 +450,7 @@ namespace Welvidor.PluginService
 
         public void TransformEntities()
         {
-            Matrix3d mat = new Matrix3d();
+            Matrix3d mat = Matrix3d.Identity;
 
             if (mPositionFeature)
             {
@@ -460,7 +460,7 @@ namespace Welvidor.PluginService
 
             if (mScaleFeature)
             {
-                mat = Matrix3d.Scaling(mScaleDimension, mat.CoordinateSystem3d.Origin);
+                mat = Matrix3d.Scaling(mScaleDimension, mBasePointBeforeSelection.TransformBy(mat)).PostMultiplyBy(mat);
             }
 
             if ((mRotateFeature) && (!mRotationDone))

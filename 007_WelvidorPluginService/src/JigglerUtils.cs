@@ -56,6 +56,7 @@ namespace Welvidor.PluginService
                         {
                             if (bFirstRun)
                             {
+                                tr?.Dispose();
                                 tr = db.TransactionManager.StartTransaction();
 
                                 jiggle.ClearEntities();
@@ -150,6 +151,8 @@ namespace Welvidor.PluginService
                             retCode = JigglingResult.JigglingResultCancelled;
 
                             MessageBox.Show(ex.Message);
+
+                            break;
                         }
 
                         if (((positionEntity) && (!jiggle.IsPositionSelected)) || ((scaleEntity) && (!jiggle.IsScaleSelected)) || ((rotateEntity) && (!jiggle.IsRotationSelected)))
@@ -160,6 +163,7 @@ namespace Welvidor.PluginService
                         break;
                     }
 
+                    tr?.Dispose();
                 }
             }
             catch (Exception e)
@@ -183,6 +187,8 @@ namespace Welvidor.PluginService
 
                 if (cancelCalled == false)
                 {
+                    cancelCalled = true;
+
                     // Tell AutoCAD to cancel
                     doc.SendStringToExecute(((char)27).ToString() + ((char)27).ToString(), false, false, false);
                 }

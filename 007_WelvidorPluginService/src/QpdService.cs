@@ -130,13 +130,17 @@ namespace Welvidor.PluginService
                     catch (Exception e)
                     {
                         m_ErrorHandler.AddError(e);
+                        return;
                     }
                 }
 
                 // ... ja korvataan vanha kappale uudella, jos kyseessä on modifioiminen eikä uuden luominen.
                 if(string.IsNullOrEmpty(OldDeviceHandle)) 
                 {
-                    Move(handle);
+                    if (!Move(handle))
+                    {
+                        return;
+                    }
                 }
                 else
                 {

@@ -19,6 +19,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             LayerTable layers = new LayerTable();
             LayerTableId = Add(layers);
             Clayer = layers.Add(new LayerTableRecord { Name = "0" });
+            TextStyleTableId = Add(new TextStyleTable());
             RegAppTableId = Add(new RegAppTable());
         }
 
@@ -27,6 +28,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId BlockTableId { get; }
 
         public ObjectId LayerTableId { get; }
+
+        public ObjectId TextStyleTableId { get; }
 
         public ObjectId RegAppTableId { get; }
 

@@ -36,6 +36,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public double TextHeight { get; set; }
 
+        public ObjectId TextStyleId { get; set; }
+
         public string Contents { get; set; }
 
         public override void TransformBy(Matrix3d transform)

@@ -1,4 +1,4 @@
-/* Stand-in for the CAD host's .NET API: DatabaseServices symbol tables (blocks, layers, registered applications) and their records. */
+/* Stand-in for the CAD host's .NET API: DatabaseServices symbol tables (blocks, layers, text styles, registered applications) and their records. */
 using System;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.Colors;
@@ -58,6 +58,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class LayerTableRecord : SymbolTableRecord
     {
         public Color Color { get; set; }
+    }
+
+    public class TextStyleTable : SymbolTable
+    {
     }
 
     public class RegAppTable : SymbolTable

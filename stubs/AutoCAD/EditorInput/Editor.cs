@@ -8,7 +8,7 @@ namespace Autodesk.AutoCAD.EditorInput
     public class Editor
     {
         // The user coordinate system; it starts as the world coordinate system.
-        public Matrix3d CurrentUserCoordinateSystem { get; set; }
+        public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
 
         public PromptSelectionResult GetSelection(PromptSelectionOptions options)
         {

@@ -20,12 +20,14 @@ namespace Autodesk.AutoCAD.EditorInput
         protected abstract bool WorldDraw(GraphicsInterface.WorldDraw draw);
     }
 
-    // What the host hands to Sampler: the point and angle input of the running drag.
+    // What the host hands to Sampler: the point, angle and distance input of the running drag.
     public abstract class JigPrompts
     {
         public abstract PromptPointResult AcquirePoint(JigPromptPointOptions options);
 
         public abstract PromptDoubleResult AcquireAngle(JigPromptAngleOptions options);
+
+        public abstract PromptDoubleResult AcquireDistance(JigPromptDistanceOptions options);
     }
 
     public abstract class JigPromptOptions : PromptOptions
@@ -49,6 +51,14 @@ namespace Autodesk.AutoCAD.EditorInput
     public class JigPromptAngleOptions : JigPromptOptions
     {
         public JigPromptAngleOptions(string message)
+            : base(message)
+        {
+        }
+    }
+
+    public class JigPromptDistanceOptions : JigPromptOptions
+    {
+        public JigPromptDistanceOptions(string message)
             : base(message)
         {
         }

@@ -5,8 +5,10 @@ namespace Autodesk.AutoCAD.Geometry
 {
     public struct Matrix3d
     {
-        // Row-major 4x4 elements; a matrix made with new Matrix3d() holds none and is the identity.
+        // Row-major 4x4 elements; a matrix made with new Matrix3d() holds none and is all zeros, as in the host.
         private readonly double[] m_Elements;
+
+        public static readonly Matrix3d Identity = FromLinear(1, 0, 0, 0, 1, 0, 0, 0, 1, 0, 0, 0);
 
         private Matrix3d(double[] elements)
         {
@@ -15,7 +17,7 @@ namespace Autodesk.AutoCAD.Geometry
 
         internal double this[int row, int column]
         {
-            get { return m_Elements != null ? m_Elements[row * 4 + column] : (row == column ? 1.0 : 0.0); }
+            get { return m_Elements != null ? m_Elements[row * 4 + column] : 0.0; }
         }
 
         public CoordinateSystem3d CoordinateSystem3d
