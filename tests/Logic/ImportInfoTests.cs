@@ -75,6 +75,20 @@ namespace Brarania.Tests.Logic
         }
 
         [Fact]
+        public void ANullUserCodeStillSavesTheSystems()
+        {
+            new ImportInfo { supplySystem = NewSystem("Supply N", "TL3"), extractSystem = NewSystem("Extract N", "PL3") }.SaveToRegistry();
+
+            BelviLixSystem supply = NewSystem("Supply N", "TL3"), extract = NewSystem("Extract N", "PL3");
+            ImportInfo info = new ImportInfo();
+            info.GetDefaultsFromRegistry(new List<BelviLixSystem> { supply }, new List<BelviLixSystem> { extract });
+
+            Assert.Equal("", info.UserCode);
+            Assert.Same(supply, info.supplySystem);
+            Assert.Same(extract, info.extractSystem);
+        }
+
+        [Fact]
         public void AnUnknownTitleLeavesTheSystemAndUnparsableHeightsReadAsZero()
         {
             string keyName = @"HKEY_CURRENT_USER\" + Key;

@@ -73,20 +73,24 @@ namespace BelviLix.Plugins
             // Arguments are the platform, the quoted plug-in name (so a name with spaces stays one
             // argument) and the GUID. WaitForExit blocks the calling thread until the checker
             // finishes.
-            Process updaterProcess = System.Diagnostics.Process.Start(executable, platform + " \"" + pluginName + "\" " + pluginGuid);
-            updaterProcess.WaitForExit();
-            updatesChecked = true;
-            return updaterProcess.ExitCode;
+            using (Process updaterProcess = System.Diagnostics.Process.Start(executable, platform + " \"" + pluginName + "\" " + pluginGuid))
+            {
+                updaterProcess.WaitForExit();
+                updatesChecked = true;
+                return updaterProcess.ExitCode;
+            }
         }
 
         private string GetPluginGuid(string pluginsRegistrySubKey)
         {
             // A missing subkey returns an empty string rather than throwing, and a missing value
             // returns null; Check treats both as no GUID.
-            RegistryKey pluginRegistrySubKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Brarania\\" + pluginsRegistrySubKey);
-            if (pluginRegistrySubKey != null)
+            using (RegistryKey pluginRegistrySubKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Brarania\\" + pluginsRegistrySubKey))
             {
-                return (string)pluginRegistrySubKey.GetValue("CurrentGuid");
+                if (pluginRegistrySubKey != null)
+                {
+                    return (string)pluginRegistrySubKey.GetValue("CurrentGuid");
+                }
             }
             return string.Empty;
         }
@@ -96,13 +100,17 @@ namespace BelviLix.Plugins
             // Both the fixed platform key and the plug-in subkey beneath it must exist; a miss at
             // either level returns an empty string.
             string RVTplatformRegistryKeyName = "Software\\Welvidor Oy\\Plugins\\ForRevit";
-            RegistryKey platformRegistrySubKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(RVTplatformRegistryKeyName);
-            if (platformRegistrySubKey != null)
+            using (RegistryKey platformRegistrySubKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(RVTplatformRegistryKeyName))
             {
-                RegistryKey pluginRegistrySubKey = platformRegistrySubKey.OpenSubKey(pluginsRegistrySubKey);
-                if (pluginRegistrySubKey != null)
+                if (platformRegistrySubKey != null)
                 {
-                    return (string)pluginRegistrySubKey.GetValue("CurrentGuid");
+                    using (RegistryKey pluginRegistrySubKey = platformRegistrySubKey.OpenSubKey(pluginsRegistrySubKey))
+                    {
+                        if (pluginRegistrySubKey != null)
+                        {
+                            return (string)pluginRegistrySubKey.GetValue("CurrentGuid");
+                        }
+                    }
                 }
             }
             return string.Empty;

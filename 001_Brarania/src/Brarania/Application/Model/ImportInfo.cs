@@ -40,9 +40,9 @@ namespace Brarania.Application.Model
 		}
 
 		/// <summary>
-		/// Registry.SetValue creates the key if needed and stores the doubles as strings. Values
-		/// are written in order, so a null system stops the remaining writes after the earlier ones
-		/// are saved, and the error is only logged.
+		/// Registry.SetValue creates the key if needed and stores the doubles as strings. A null
+		/// user code is saved as empty. Values are written in order, so a null system stops the
+		/// remaining writes after the earlier ones are saved, and the error is only logged.
 		/// </summary>
 		public void SaveToRegistry()
 		{
@@ -50,7 +50,7 @@ namespace Brarania.Application.Model
 			{
 				Registry.SetValue(keyName, Installation_Height_RegValueName, InstallationHeight_mm);
 				Registry.SetValue(keyName, LowestEdgeOfTheHood_RegValueName, LowestEdge_mm);
-				Registry.SetValue(keyName, UserCode_RegValueName, UserCode);
+				Registry.SetValue(keyName, UserCode_RegValueName, UserCode ?? "");
 				Registry.SetValue(keyName, SupplySystemRegValueName, supplySystem.Title);
 				Registry.SetValue(keyName, ExtractSystemRegValueName, extractSystem.Title);
 			}

@@ -69,6 +69,10 @@ namespace Brarania.Application.ViewModels
         private Boolean can_set_cassettes;
         private int mNumberOfCassettes;
         private List<int> m_CassetteQuanties;
+        /// <summary>
+        /// Counts the previews started, so only the latest one's picture is shown.
+        /// </summary>
+        private int m_Drawings;
 
         /// <summary>
         /// The service gets m_ErrorHandler, the same handler the preview task reports to. The place
@@ -282,12 +286,12 @@ namespace Brarania.Application.ViewModels
             {
                 if (mRequiredAirflow != value)
                 {
-                    mRequiredAirflow = value;
-
                     if (value < 0)
                     {
                         throw new ApplicationException("Airflow can't be negative");
                     }
+
+                    mRequiredAirflow = value;
 
                     if ((QPDProduct)m_CurrentDeviceSize != null)
                     {
@@ -359,12 +363,12 @@ namespace Brarania.Application.ViewModels
             {
                 if (mSpecificAirFlow != value)
                 {
-                    mSpecificAirFlow = value;
-
                     if (value < 0)
                     {
                         throw new ApplicationException("Airflow can't be negative");
                     }
+
+                    mSpecificAirFlow = value;
 
                     if ((QPDProduct)m_CurrentDeviceSize != null)
                     {
@@ -737,7 +741,7 @@ namespace Brarania.Application.ViewModels
             {
                 if (m_specificFlowVisibility)
                 {
-                    return mSpecificAirFlow > 0 && m_numOfConnections != "" && m_CurrentDeviceSize.QpdServerID != null;
+                    return mSpecificAirFlow > 0 && !String.IsNullOrEmpty(m_numOfConnections) && m_CurrentDeviceSize.QpdServerID != null;
                 }
                 else
                 {
@@ -799,20 +803,22 @@ namespace Brarania.Application.ViewModels
         }
 
         /// <summary>
-        /// Builds the preview off the UI thread. A deep clone of the size goes to GetPicture, its
-        /// image bytes are copied into a BitmapImage, and Freeze lets that image cross to the UI
-        /// thread. The continuation runs on the synchronization context current when DrawPicture
-        /// was called, so it must be called from the UI thread. On success it sets Image; otherwise
-        /// it passes each inner exception to m_ErrorHandler. Without both a size and a family, the
-        /// no-image file is shown at once.
+        /// Builds the preview off the UI thread. A deep clone of the size, taken on the calling
+        /// thread, goes to GetPicture, its image bytes are copied into a BitmapImage, and Freeze lets
+        /// that image cross to the UI thread. The continuation runs on the synchronization context
+        /// current when DrawPicture was called, so it must be called from the UI thread. On success
+        /// it sets Image unless DrawPicture has been called again since; otherwise it passes each
+        /// inner exception to m_ErrorHandler. Without both a size and a family, the no-image file
+        /// is shown at once.
         /// </summary>
         public override void DrawPicture()
         {
+            int drawing = ++m_Drawings;
             if(CanDrawPicture())
             {
+                DeviceInfo deviceClone = Welvidor.GlobalEntities.Utils.DeepClone(m_CurrentDeviceSize);
                 Task.Factory.StartNew(() =>
                     {
-                        DeviceInfo deviceClone = Welvidor.GlobalEntities.Utils.DeepClone(m_CurrentDeviceSize);
                         BitmapImage temp = new BitmapImage();
                         if ((QPDProduct)deviceClone != null)
                         {
@@ -829,7 +835,10 @@ namespace Brarania.Application.ViewModels
                     {
                         if (earlierTask.Exception == null)
                         {
-                            Image = earlierTask.Result;
+                            if (drawing == m_Drawings)
+                            {
+                                Image = earlierTask.Result;
+                            }
                         }
                         else
                         {

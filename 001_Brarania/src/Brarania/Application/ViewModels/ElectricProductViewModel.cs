@@ -320,7 +320,7 @@ namespace Brarania.Application.ViewModels
                 {
                     String mounting = MountingConverter.ConvertMounting(SelectedMountingType.ToString(), false);
                     String[] splitted = mounting.Split(' ');
-                    List<Light> tempLights = mLights.Where(l => splitted.All(l.QpdServerID.Contains)).ToList();
+                    List<Light> tempLights = mLights.Where(l => l.QpdServerID != null && splitted.All(l.QpdServerID.Contains)).ToList();
                     if (SelectedProductType == eElectricProductType.Light && 
                         mCurrentElectricProduct is Light && 
                         !tempLights.Contains<ElectricProduct>(CurrentElectricProduct))
@@ -421,7 +421,7 @@ namespace Brarania.Application.ViewModels
         public void GetAllLights()
         {
             Lights = lightServ.GetAllLights();
-            Lights.ForEach(l =>
+            mLights.ForEach(l =>
             {
                 lightServ.GetQAttribute(l);
             });
@@ -555,7 +555,8 @@ namespace Brarania.Application.ViewModels
                         }
                     case eMountType.Undefined:
                         {
-                            return false;
+                            // Distribution boxes have no mounting type.
+                            return mCurrentElectricProduct is DistributionBox;
                         }
                     default:
                         throw new Exception("Mounting type not handled");

@@ -25,6 +25,10 @@ namespace Brarania.Application.ViewModels
             set;
         }
         private string oldDeviceHandle;
+        /// <summary>
+        /// Counts the pictures started, so only the latest one is shown.
+        /// </summary>
+        private int m_Drawings;
         public HoodViewModel()
         {
             IErrorHandler e = new ErrorHandler();
@@ -83,11 +87,11 @@ namespace Brarania.Application.ViewModels
                     {
                         if (mCurrentHood.ProductCode.ToUpper().Contains("-L-LEFT"))
                         {
-                            HoodWidthRight = decimal.Zero;
+                            hoodBuildInfo.WidthRight.SetValue(0, LengthUnits.mm);
                         }
                         if (mCurrentHood.ProductCode.ToUpper().Contains("-L-RIGHT"))
                         {
-                            HoodWidthLeft = decimal.Zero;
+                            hoodBuildInfo.WidthLeft.SetValue(0, LengthUnits.mm);
                         }
                         OnPropertyChanged("CurrentHood");
                         OnPropertyChanged("HoodHeight");
@@ -448,7 +452,7 @@ namespace Brarania.Application.ViewModels
         {
             get
             {
-                return CurrentHood != null && !string.IsNullOrEmpty(CurrentHood.ProductCode) && CurrentHood.ProductCode.EndsWith("-T") && !CurrentHood.ProductCode.ToUpper().Equals("EVAC-T")
+                return CurrentHood != null && !string.IsNullOrEmpty(CurrentHood.ProductCode) && CurrentHood.ProductCode.ToUpper().EndsWith("-T") && !CurrentHood.ProductCode.ToUpper().Equals("EVAC-T")
                     ? Visibility.Visible : Visibility.Collapsed;
             }
             private set { }
@@ -511,25 +515,29 @@ namespace Brarania.Application.ViewModels
         }
 
         /// <summary>
-        /// Overrides base method
+        /// Overrides base method. Each task draws its own copy of the hood and its build info,
+        /// taken on the calling (UI) thread, and only the latest call's picture is shown.
         /// </summary>
         public override void DrawPicture()
         {
+            int drawing = ++m_Drawings;
             if (this.CanDrawPicture())
             {
+                Hood hood = Utils.DeepClone<Hood>(mCurrentHood);
+                HoodBuildInfo buildInfo = Utils.DeepClone<HoodBuildInfo>(m_hoodBuildInfo);
                 Task<BitmapImage>.Factory.StartNew(() =>
                 {
                     var image = new BitmapImage();
-                    if (mCurrentHood != null)
+                    if (hood != null)
                     {
-                        mCurrentHood.hoodBuildInfo = Utils.DeepClone<HoodBuildInfo>(m_hoodBuildInfo);
+                        hood.hoodBuildInfo = buildInfo;
                         ServiceUtils su = new ServiceUtils();
-                        su.GetPicture<Hood>(mCurrentHood, true, true);
+                        su.GetPicture<Hood>(hood, true, true);
 
                         image.BeginInit();
-                        image.StreamSource = new System.IO.MemoryStream(mCurrentHood.Image.ToArray());
+                        image.StreamSource = new System.IO.MemoryStream(hood.Image.ToArray());
                         image.EndInit();
-                        mCurrentHood.Image.Close();
+                        hood.Image.Close();
                         image.Freeze();
                     }
                     return image;
@@ -537,7 +545,10 @@ namespace Brarania.Application.ViewModels
                 {
                     if (task.Exception == null)
                     {
-                        Image = task.Result;
+                        if (drawing == m_Drawings)
+                        {
+                            Image = task.Result;
+                        }
                     }
                     else
                     {
