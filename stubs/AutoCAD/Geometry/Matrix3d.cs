@@ -5,7 +5,7 @@ namespace Autodesk.AutoCAD.Geometry
 {
     public struct Matrix3d
     {
-        // Row-major 4x4 elements; a matrix made with new Matrix3d() holds none and is all zeros, as in the host.
+        // Row-major 4x4 elements; a matrix made with new Matrix3d() holds none and is all zeros.
         private readonly double[] m_Elements;
 
         public static readonly Matrix3d Identity = FromLinear(1, 0, 0, 0, 1, 0, 0, 0, 1, 0, 0, 0);
