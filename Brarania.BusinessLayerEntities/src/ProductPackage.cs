@@ -25,8 +25,8 @@ namespace Brarania.BusinessLayerEntities
 
 		private const string HOOD_PRODUCT_CODE_AK = "AK";
 		private const string HOOD_PRODUCT_CODE_AKT = "AKT";
-		private const string HOOD_PRODUCT_CODE_EVAC_T = "EVAC-F";
-		private const string HOOD_PRODUCT_CODE_EVAC_F = "EVAC-T";
+		private const string HOOD_PRODUCT_CODE_EVAC_F = "EVAC-F";
+		private const string HOOD_PRODUCT_CODE_EVAC_T = "EVAC-T";
 
 		public ProductPackage()
 		{
@@ -79,11 +79,11 @@ namespace Brarania.BusinessLayerEntities
 			pCodeStrippedOfMaterialInfo = pCodeStrippedOfMaterialInfo.Replace("-L-left", string.Empty);
 			pCodeStrippedOfMaterialInfo = pCodeStrippedOfMaterialInfo.Replace("-L-right", string.Empty);
 
-			if (pCodeStrippedOfMaterialInfo != HOOD_PRODUCT_CODE_EVAC_F)
+			if (pCodeStrippedOfMaterialInfo != HOOD_PRODUCT_CODE_EVAC_T)
 			{
 				if (pCodeStrippedOfMaterialInfo == "EVAC-T-T")
 				{
-					pCodeStrippedOfMaterialInfo = HOOD_PRODUCT_CODE_EVAC_F;
+					pCodeStrippedOfMaterialInfo = HOOD_PRODUCT_CODE_EVAC_T;
 				}
 				else
 				{
@@ -96,7 +96,7 @@ namespace Brarania.BusinessLayerEntities
                 && !hood.ProductCode.ToUpper().Equals(HOOD_PRODUCT_CODE_AKT, StringComparison.CurrentCultureIgnoreCase))
 			{
 				
-				if (hood.ProductCode.ToUpper().StartsWith(HOOD_PRODUCT_CODE_EVAC_T, StringComparison.CurrentCultureIgnoreCase) || hood.ProductCode.ToUpper().StartsWith(HOOD_PRODUCT_CODE_EVAC_F, StringComparison.CurrentCultureIgnoreCase))
+				if (hood.ProductCode.ToUpper().StartsWith(HOOD_PRODUCT_CODE_EVAC_F, StringComparison.CurrentCultureIgnoreCase) || hood.ProductCode.ToUpper().StartsWith(HOOD_PRODUCT_CODE_EVAC_T, StringComparison.CurrentCultureIgnoreCase))
 				{
 					productCodeSB.Append("-");
 					productCodeSB.Append(hood.hoodBuildInfo.MaterialForSidesID == "82" ? "R" : "G");
@@ -215,12 +215,12 @@ namespace Brarania.BusinessLayerEntities
         {
             return (x, y) =>
             {
-                var yuvarlakX = 0;
-                var yuvarlakY = 0;
-                var diktortgenX = 0;
-                var diktortgenY = 0;
-                var diktortgenBX = 0;
-                var diktortgenHX = 0;
+                var diameterX = 0;
+                var diameterY = 0;
+                var widthX = 0;
+                var heightX = 0;
+                var widthY = 0;
+                var heightY = 0;
                 var xUpper = x.Key.ToUpper();
                 var yUpper = y.Key.ToUpper();
                 string B1String = String.Empty; string H1String = String.Empty;
@@ -238,38 +238,38 @@ namespace Brarania.BusinessLayerEntities
                     H2String = H2String.Substring(0, H2String.Length - 1);
                 }
 
-                Int32.TryParse(x.Key, out yuvarlakX);
-                Int32.TryParse(y.Key, out yuvarlakY);
-                Int32.TryParse(B1String, out diktortgenX);
-                Int32.TryParse(H1String, out diktortgenY);
-                Int32.TryParse(B2String, out diktortgenBX);
-                Int32.TryParse(H2String, out diktortgenHX);
+                Int32.TryParse(x.Key, out diameterX);
+                Int32.TryParse(y.Key, out diameterY);
+                Int32.TryParse(B1String, out widthX);
+                Int32.TryParse(H1String, out heightX);
+                Int32.TryParse(B2String, out widthY);
+                Int32.TryParse(H2String, out heightY);
 
-                if (yuvarlakX != 0 && yuvarlakY != 0)
+                if (diameterX != 0 && diameterY != 0)
                 {
-                    return yuvarlakX.CompareTo(yuvarlakY);
+                    return diameterX.CompareTo(diameterY);
                 }
-                else if (yuvarlakX != 0)
+                else if (diameterX != 0)
                 {
                     return -1;
                 }
-                else if (yuvarlakY != 0)
+                else if (diameterY != 0)
                 {
                     return 1;
                 }
-                else if (diktortgenX != 0 && diktortgenY != 0 && diktortgenBX != 0 && diktortgenHX != 0)
+                else if (widthX != 0 && heightX != 0 && widthY != 0 && heightY != 0)
                 {
-                    if (diktortgenX < diktortgenBX)
+                    if (widthX < widthY)
                     {
                         return -1;
                     }
-                    else if (diktortgenX > diktortgenBX)
+                    else if (widthX > widthY)
                     {
                         return 1;
                     }
                     else
                     {
-                        return diktortgenY.CompareTo(diktortgenHX);
+                        return heightX.CompareTo(heightY);
                     }
                 }
                 else
@@ -333,10 +333,10 @@ namespace Brarania.BusinessLayerEntities
 				{
 					//Number of device for same connection size
 					int numberOfDevice = 1;
-					string strGet = string.Empty;
-					if (qpdDic.TryGetValue("MDL", out strGet))
+					string multiplier = string.Empty;
+					if (qpdDic.TryGetValue("MDL", out multiplier))
 					{
-						Int32.TryParse(strGet, out numberOfDevice);
+						Int32.TryParse(multiplier, out numberOfDevice);
 						if (numberOfDevice <= 0)
 							numberOfDevice = 1;
 					}
@@ -373,9 +373,9 @@ namespace Brarania.BusinessLayerEntities
 		decimal CalculateTotalAirflow(eAirSide airside)
 		{
 			var devs = GetAllDevicesOfAirside(airside);
-			decimal TotalAirFlow = 0M;
-			devs.ForEach(dev => TotalAirFlow += dev.UserGivenReqAirFlow.GetValue(IrtParams.AirFlowUnits.l_s));
-			return TotalAirFlow;
+			decimal totalAirFlow = 0M;
+			devs.ForEach(dev => totalAirFlow += dev.UserGivenReqAirFlow.GetValue(IrtParams.AirFlowUnits.l_s));
+			return totalAirFlow;
 		}
 
 		int CountNumberOfAllDevices()
@@ -389,7 +389,7 @@ namespace Brarania.BusinessLayerEntities
 			return CountNumber(findPredicate);
 		}
 		
-		int countNumberOfLights()
+		int CountNumberOfLights()
 		{
 			Func<QPDProduct, bool> findPredicate = p => p.GetType() == typeof(Light);
 			return CountNumber(findPredicate);
