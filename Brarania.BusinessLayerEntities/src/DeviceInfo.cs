@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Welvidor.IRTParams;
 using System.Linq;
+using Autodesk.AutoCAD.Geometry;
+
+using Vector3D = System.Windows.Media.Media3D.Vector3D;
+using Point3D = System.Windows.Media.Media3D.Point3D;
 
 namespace Brarania.BusinessLayerEntities
 {
@@ -32,21 +36,21 @@ namespace Brarania.BusinessLayerEntities
         {
 	        get
 	        {
-                string q = "0.0";
+                string value = "0.0";
                 Length ret = new Length();
                 Dictionary<string, string> qpdParams = GenerateQpdParamsDic();
-                if (qpdParams.TryGetValue("D", out q))
+                if (qpdParams.TryGetValue("D", out value))
                 {
                     decimal connectionSize = 0.0m;
-                    if (decimal.TryParse(q, out connectionSize))
+                    if (decimal.TryParse(value, out connectionSize))
                     {
                         ret = new Length(connectionSize, LengthUnits.mm, new Text());
                     }
                 }
-                else if (qpdParams.TryGetValue("H", out q)) 
+                else if (qpdParams.TryGetValue("H", out value)) 
                 {
                     decimal connectionSize = 0.0m;
-                    if (decimal.TryParse(q, out connectionSize))
+                    if (decimal.TryParse(value, out connectionSize))
                     {
                         ret = new Length(connectionSize, LengthUnits.mm, new Text());
                     }
@@ -94,23 +98,23 @@ namespace Brarania.BusinessLayerEntities
         public string GetInfoText()
         {
             string diameter = "0.0"; // when airflow circular
-            string qpdArea = "0.0";
+            string qpdDiameter = "0.0";
             string width = "0.0";   // when airflow rectangular
             string height = "0.0";
             Dictionary<string, string> qpdParams = GenerateQpdParamsDic();
 
-            if (qpdParams.TryGetValue("D", out qpdArea))
+            if (qpdParams.TryGetValue("D", out qpdDiameter))
             {
-                int c = 1;
+                int count = 1;
                 string multiplier = "";
                 if (qpdParams.TryGetValue("MDL", out multiplier))
                 {
-                    int.TryParse(multiplier, out c);
-                    if (c <= 0)
-                        c = 1;
+                    int.TryParse(multiplier, out count);
+                    if (count <= 0)
+                        count = 1;
                 }
 
-                diameter = (c > 1) ? c + "xᴓ" + qpdArea : "ᴓ" + qpdArea;
+                diameter = (count > 1) ? count + "xᴓ" + qpdDiameter : "ᴓ" + qpdDiameter;
             }
             else if (qpdParams.TryGetValue("B", out width) && qpdParams.TryGetValue("H", out height))
             {
@@ -120,14 +124,14 @@ namespace Brarania.BusinessLayerEntities
             return string.Format("{0}-{1} l/s", diameter, UserGivenReqAirFlow.GetValue(AirFlowUnits.l_per_s_));
         }
 
-        public System.Windows.Media.Media3D.Point3D GetInfoTextLocation()
+        public Point3D GetInfoTextLocation()
         {
-            double x = this.Position.X;
-            double y = this.Position.Y;
-            double z = this.Position.Z;
+            double x = Position.X;
+            double y = Position.Y;
+            double z = Position.Z;
 
             double info_text_distance = 550.0;
-            if (Airside == 0)
+            if (Airside == eAirSide.Supply)
             {
                 info_text_distance = 400.0;
             }
@@ -144,14 +148,14 @@ namespace Brarania.BusinessLayerEntities
                 info_text_distance = 450.0;
             }
 
-            double angle = (float)System.Windows.Media.Media3D.Vector3D.AngleBetween(new System.Windows.Media.Media3D.Vector3D(1, 0, 0), Direction);
+            double angle = (float)Vector3D.AngleBetween(new Vector3D(1, 0, 0), Direction);
             // Create auto cad point
-            Autodesk.AutoCAD.Geometry.Point3d original = new Autodesk.AutoCAD.Geometry.Point3d(
+            Point3d original = new Point3d(
                 x,
                 y,
                 z);
             // Default text is located in north of the device
-            Autodesk.AutoCAD.Geometry.Point3d target = new Autodesk.AutoCAD.Geometry.Point3d(
+            Point3d target = new Point3d(
                 x - 200.0,
                 y + info_text_distance,
                 z + 100.0);
@@ -163,14 +167,14 @@ namespace Brarania.BusinessLayerEntities
                     info_text_distance = 100.0;
                 }
                 // Move the text to south
-                target = new Autodesk.AutoCAD.Geometry.Point3d(
+                target = new Point3d(
                     x - 200.0,
                     y - info_text_distance,
                     z + 100.0);
             }
             if (Airside == eAirSide.Extract)
             {
-                target = new Autodesk.AutoCAD.Geometry.Point3d(
+                target = new Point3d(
                     x - 200.0,
                     y - info_text_distance,
                     z + 100.0);
@@ -180,7 +184,7 @@ namespace Brarania.BusinessLayerEntities
                     {
                         info_text_distance = 550.0;
                     }
-                    target = new Autodesk.AutoCAD.Geometry.Point3d(
+                    target = new Point3d(
                     x - 200.0,
                     y + info_text_distance + 50.0,
                     z + 100.0);
@@ -192,18 +196,17 @@ namespace Brarania.BusinessLayerEntities
             }
 
             // Move text to correct side
-            Autodesk.AutoCAD.Geometry.Matrix3d matrix = new Autodesk.AutoCAD.Geometry.Matrix3d();
-            matrix = Autodesk.AutoCAD.Geometry.Matrix3d.Displacement(original.GetVectorTo(target));
+            Matrix3d matrix = Matrix3d.Displacement(original.GetVectorTo(target));
 
             // Rotate text horizontally
-            Autodesk.AutoCAD.Geometry.Matrix3d matrix2 = Autodesk.AutoCAD.Geometry.Matrix3d.Rotation(
+            Matrix3d matrix2 = Matrix3d.Rotation(
             (0.017453292519943295 * angle) * ((Direction.Y < 0.0) ? -1 : 1),
-            new Autodesk.AutoCAD.Geometry.Vector3d(0, 0, 1),
+            new Vector3d(0, 0, 1),
             original);
 
             matrix = matrix2.PostMultiplyBy(matrix);
             target = original.TransformBy(matrix);
-            return new System.Windows.Media.Media3D.Point3D(target.X, target.Y, target.Z);
+            return new Point3D(target.X, target.Y, target.Z);
         }
     }
 }
