@@ -9,7 +9,7 @@ namespace Brarania.BusinessLayerEntities
 {
     public class ErrorHandler : IErrorHandler
     {
-        private static object lockker = new object();
+        private static object locker = new object();
         private static readonly ILog Log = LogManager.GetLogger
         (MethodBase.GetCurrentMethod().DeclaringType);
 
@@ -19,7 +19,7 @@ namespace Brarania.BusinessLayerEntities
         /// <param name="error"></param>
         public void ShowErrorToUser(Exception error)
         {
-            if (error.Message != string.Empty) System.Windows.MessageBox.Show(error.Message, "BelviLix plugin for Brarania");
+            if (error.Message != string.Empty) MessageBox.Show(error.Message, "BelviLix plugin for Brarania");
 
             Log.Debug("Something went wrong and was passed to errorhandler.", error);
         }
@@ -33,17 +33,17 @@ namespace Brarania.BusinessLayerEntities
         /// <param name="error"></param>
         public void AddError(Exception error)
         {
-            lock (lockker)
+            lock (locker)
                 Errors.Add(error);
             if (ShowErrorOnAdding())
-                lock (lockker)
+                lock (locker)
                 {
                     // show all errors and log them
                     List<Exception> errorsWhichWillBeRemoved = new List<Exception>();
                     foreach (var err in Errors)
                     {
                         Log.Error("Something went wrong and was passed to errorhandler.", err);
-                        if (err.Message != string.Empty && err is CustomException) System.Windows.MessageBox.Show(err.Message, "BelviLix plugin for Brarania");
+                        if (err.Message != string.Empty && err is CustomException) MessageBox.Show(err.Message, "BelviLix plugin for Brarania");
                         errorsWhichWillBeRemoved.Add(err);
                     }
 

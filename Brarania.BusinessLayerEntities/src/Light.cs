@@ -18,7 +18,7 @@ namespace Brarania.BusinessLayerEntities
         public bool IsAdditionalText { get; set; }
         public override string GenerateQPDParams()
 		{
-			QpdParams = OverwriteQPDParam("MT", ((int)this.MountingType).ToString());
+			QpdParams = OverwriteQPDParam("MT", ((int)MountingType).ToString());
 			return QpdParams;
         }
 		public string GetInfoText()

@@ -22,7 +22,7 @@ namespace Brarania.BusinessLayerEntities
 		public override string GenerateQPDParams()
 		{
 			StringBuilder sb = new StringBuilder();
-			switch (this.GeometryType)
+			switch (GeometryType)
 			{
 				case eGeometryType.Cylinder:
 					sb.Append(string.Format("H={0};D={1};", dim1.ToString(), dim2.ToString()));
