@@ -56,8 +56,7 @@ namespace Welvidor.GlobalEntities
 
         public string GetInstallationDirectory()
         {
-            string applicationDirectoryPath = Path.GetDirectoryName(GetEntryApplicationPath());
-            return applicationDirectoryPath;
+            return Path.GetDirectoryName(GetEntryApplicationPath());
         }
 
         public string GetDatabaseFilePath()
@@ -84,21 +83,21 @@ namespace Welvidor.GlobalEntities
             ushort architecture = 0;
             try
             {
-                using (System.IO.FileStream fStream =
-                    new System.IO.FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                using (FileStream fStream =
+                    new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
-                    using (System.IO.BinaryReader binReader = new System.IO.BinaryReader(fStream))
+                    using (BinaryReader binReader = new BinaryReader(fStream))
                     {
                         // After the 2-byte signature the stream sits at byte 2, so skipping 58
                         // reaches byte 60. The 32-bit value there is used as an absolute offset,
                         // and the value finally read lies 24 bytes past that offset.
                         if (binReader.ReadUInt16() == 23117)
                         {
-                            fStream.Seek(58, System.IO.SeekOrigin.Current);
-                            fStream.Seek(binReader.ReadUInt32(), System.IO.SeekOrigin.Begin);
+                            fStream.Seek(58, SeekOrigin.Current);
+                            fStream.Seek(binReader.ReadUInt32(), SeekOrigin.Begin);
                             if (binReader.ReadUInt32() == 17744)
                             {
-                                fStream.Seek(20, System.IO.SeekOrigin.Current);
+                                fStream.Seek(20, SeekOrigin.Current);
                                 architecture = binReader.ReadUInt16();
                             }
                         }
