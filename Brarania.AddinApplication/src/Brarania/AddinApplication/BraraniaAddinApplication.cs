@@ -32,7 +32,7 @@ namespace Brarania.AddinApplication
         private bool HandlingItemInitializedEvent = false;
         private global::BelviLix.Plugins.Updater updater = new global::BelviLix.Plugins.Updater(
             System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\PluginUpdater.exe",
-            "mcaca", "Brarania BelviLix plugin", "Brarania BelviLix plugin", false);
+            "mcaca", PluginName, PluginName, false);
 
         [DllImport("gdi32.dll", SetLastError = true)]
         private static extern bool DeleteObject(IntPtr hObject);
