@@ -24,7 +24,7 @@ using System.Windows.Controls;
 
 namespace Brarania.AddinApplication
 {
-    public class BraraniaAddinApplication : Autodesk.AutoCAD.Runtime.IExtensionApplication
+    public class BraraniaAddinApplication : IExtensionApplication
     {
         private const string PluginName = "Brarania BelviLix plugin";
         private static bool ribbonLoaded = false;
@@ -40,7 +40,7 @@ namespace Brarania.AddinApplication
         public void Initialize()
         {
             AppDomain.CurrentDomain.AssemblyResolve += ResolveResourceReader;
-            Autodesk.AutoCAD.ApplicationServices.DocumentCollection docs = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
+            DocumentCollection docs = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
             docs.DocumentActivated += DocumentActivated;
             docs.DocumentCreated += DocumentCreated;
             if (ComponentManager.Ribbon != null)
@@ -66,7 +66,7 @@ namespace Brarania.AddinApplication
 
         public void Terminate()
         {
-            Autodesk.AutoCAD.ApplicationServices.DocumentCollection docs = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
+            DocumentCollection docs = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
             docs.DocumentActivated -= DocumentActivated;
             docs.DocumentCreated -= DocumentCreated;
             ComponentManager.ItemInitialized -= ComponentManagerItemInitialized;
@@ -242,14 +242,14 @@ namespace Brarania.AddinApplication
                 && (e.Item.Text.Contains("plugin") || e.Item.Text.Contains("Magi")))
                 || !ribbonLoaded)
             {
-                if (!this.HandlingItemInitializedEvent)
+                if (!HandlingItemInitializedEvent)
                 {
-                    this.HandlingItemInitializedEvent = true;
+                    HandlingItemInitializedEvent = true;
                     if (ComponentManager.Ribbon != null)
                     {
                         UpdateRibbon();
                     }
-                    this.HandlingItemInitializedEvent = false;
+                    HandlingItemInitializedEvent = false;
                 }
             }
         }
@@ -282,17 +282,17 @@ namespace Brarania.AddinApplication
                     RibbonSplitButton ribbonSplitButton = GetPluginRibbonSplitButton(ribbonPanel, "Brarania");
                     if (braraniaPalette.IsUserBraraniasStaff())
                     {
-                        AddPluginButton(ribbonSplitButton.Items, "Brarania", "Insert hood", ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), "Insert Brarania hood", string.Empty, ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop));
-                        AddPluginButton(ribbonSplitButton.Items, "Brarania_Insert_Supply_Device", "Insert supply device", ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), "Insert Brarania supply device", string.Empty, ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop));
-                        AddPluginButton(ribbonSplitButton.Items, "Brarania_Insert_Extract_Device", "Insert extract device", ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), "Insert Brarania extract device", string.Empty, ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop));
-                        AddPluginButton(ribbonSplitButton.Items, "Brarania_Insert_Electrical_Device", "Insert electrical device", ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), "Insert Brarania electric device", string.Empty, ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop));
-                        AddPluginButton(ribbonSplitButton.Items, "Brarania_Insert_Other_Parts", "Insert other parts", ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), "Insert Brarania other parts", string.Empty, ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop));
-                        AddPluginButton(ribbonSplitButton.Items, "Brarania_Edit", "Edit product", ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), "Edit Brarania object", string.Empty, ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop));
-                        AddPluginButton(ribbonSplitButton.Items, "Brarania_AddHole", "Add hole to hood", ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), "Add hole to Brarania's hood", string.Empty, ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop));
-                        AddPluginButton(ribbonSplitButton.Items, "Brarania_RemoveHoles", "Remove all holes from hood", ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), "Remove all holes from Brarania's hood", string.Empty, ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop));
-                        AddPluginButton(ribbonSplitButton.Items, "Brarania_Export", "Export to a file", ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), "Export Brarania's devices to a file", string.Empty, ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop));
+                        AddPluginButton(ribbonSplitButton.Items, "Brarania", "Insert hood", ToImageSource(Resources.brarania_logo_desktop), ToImageSource(Resources.brarania_logo_desktop), "Insert Brarania hood", string.Empty, ToImageSource(Resources.brarania_logo_desktop));
+                        AddPluginButton(ribbonSplitButton.Items, "Brarania_Insert_Supply_Device", "Insert supply device", ToImageSource(Resources.brarania_logo_desktop), ToImageSource(Resources.brarania_logo_desktop), "Insert Brarania supply device", string.Empty, ToImageSource(Resources.brarania_logo_desktop));
+                        AddPluginButton(ribbonSplitButton.Items, "Brarania_Insert_Extract_Device", "Insert extract device", ToImageSource(Resources.brarania_logo_desktop), ToImageSource(Resources.brarania_logo_desktop), "Insert Brarania extract device", string.Empty, ToImageSource(Resources.brarania_logo_desktop));
+                        AddPluginButton(ribbonSplitButton.Items, "Brarania_Insert_Electrical_Device", "Insert electrical device", ToImageSource(Resources.brarania_logo_desktop), ToImageSource(Resources.brarania_logo_desktop), "Insert Brarania electric device", string.Empty, ToImageSource(Resources.brarania_logo_desktop));
+                        AddPluginButton(ribbonSplitButton.Items, "Brarania_Insert_Other_Parts", "Insert other parts", ToImageSource(Resources.brarania_logo_desktop), ToImageSource(Resources.brarania_logo_desktop), "Insert Brarania other parts", string.Empty, ToImageSource(Resources.brarania_logo_desktop));
+                        AddPluginButton(ribbonSplitButton.Items, "Brarania_Edit", "Edit product", ToImageSource(Resources.brarania_logo_desktop), ToImageSource(Resources.brarania_logo_desktop), "Edit Brarania object", string.Empty, ToImageSource(Resources.brarania_logo_desktop));
+                        AddPluginButton(ribbonSplitButton.Items, "Brarania_AddHole", "Add hole to hood", ToImageSource(Resources.brarania_logo_desktop), ToImageSource(Resources.brarania_logo_desktop), "Add hole to Brarania's hood", string.Empty, ToImageSource(Resources.brarania_logo_desktop));
+                        AddPluginButton(ribbonSplitButton.Items, "Brarania_RemoveHoles", "Remove all holes from hood", ToImageSource(Resources.brarania_logo_desktop), ToImageSource(Resources.brarania_logo_desktop), "Remove all holes from Brarania's hood", string.Empty, ToImageSource(Resources.brarania_logo_desktop));
+                        AddPluginButton(ribbonSplitButton.Items, "Brarania_Export", "Export to a file", ToImageSource(Resources.brarania_logo_desktop), ToImageSource(Resources.brarania_logo_desktop), "Export Brarania's devices to a file", string.Empty, ToImageSource(Resources.brarania_logo_desktop));
                     }
-                    AddPluginButton(ribbonSplitButton.Items, "Brarania_Import", "Import from file", ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop), "Import Brarania's devices from file", string.Empty, ToImageSource(Brarania.AddinApplication.Properties.Resources.brarania_logo_desktop));
+                    AddPluginButton(ribbonSplitButton.Items, "Brarania_Import", "Import from file", ToImageSource(Resources.brarania_logo_desktop), ToImageSource(Resources.brarania_logo_desktop), "Import Brarania's devices from file", string.Empty, ToImageSource(Resources.brarania_logo_desktop));
                     ribbonLoaded = true;
                 }
                 catch

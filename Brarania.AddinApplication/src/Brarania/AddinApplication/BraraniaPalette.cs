@@ -4,40 +4,39 @@ using Autodesk.AutoCAD.Windows;
 using Microsoft.Win32;
 using System;
 using System.Windows;
-using BraraniaViewModels = Brarania.Application.ViewModels;
 
 namespace Brarania.AddinApplication
 {
     public class BraraniaPalette
     {
         private static PaletteSet paletteSet = null;
-        private BraraniaViewModels.HoodViewModel hoodVM = new HoodViewModel();
+        private HoodViewModel hoodVM = new HoodViewModel();
         public HoodViewModel HoodVM
         {
             get { return hoodVM; }
             private set { hoodVM = value; }
         }
-        private BraraniaViewModels.DeviceViewModel supplyDeviceVM = new DeviceViewModel(Brarania.BusinessLayerEntities.eAirSide.Supply);
+        private DeviceViewModel supplyDeviceVM = new DeviceViewModel(Brarania.BusinessLayerEntities.eAirSide.Supply);
         public DeviceViewModel SupplyDeviceVM
         {
             get { return supplyDeviceVM; }
             private set { supplyDeviceVM = value; }
         }
-        private BraraniaViewModels.DeviceViewModel extractDeviceVM = new DeviceViewModel(Brarania.BusinessLayerEntities.eAirSide.Extract);
+        private DeviceViewModel extractDeviceVM = new DeviceViewModel(Brarania.BusinessLayerEntities.eAirSide.Extract);
         public DeviceViewModel ExtractDeviceVM
         {
             get { return extractDeviceVM; }
             private set { extractDeviceVM = value; }
         }
 
-        private BraraniaViewModels.ElectricProductViewModel electricProductVM = new ElectricProductViewModel();
+        private ElectricProductViewModel electricProductVM = new ElectricProductViewModel();
         public ElectricProductViewModel LightVM
         {
             get { return electricProductVM; }
             private set { electricProductVM = value; }
         }
 
-        private BraraniaViewModels.OtherPartViewModel otherPartVM = new OtherPartViewModel();
+        private OtherPartViewModel otherPartVM = new OtherPartViewModel();
 
         public OtherPartViewModel OtherPartVM
         {
@@ -60,15 +59,15 @@ namespace Brarania.AddinApplication
                 paletteSet = new PaletteSet("Brarania Hoods Designer");
                 if (IsUserBraraniasStaff())
                 {
-                    HoodsTab hoods = new HoodsTab(this.HoodVM);
+                    HoodsTab hoods = new HoodsTab(HoodVM);
                     paletteSet.AddVisual("Hoods", hoods);
-                    SupplyAirTab supplyAir = new SupplyAirTab(this.SupplyDeviceVM);
+                    SupplyAirTab supplyAir = new SupplyAirTab(SupplyDeviceVM);
                     paletteSet.AddVisual("Supply air", supplyAir);
-                    ExtractAirTab extractAir = new ExtractAirTab(this.ExtractDeviceVM);
+                    ExtractAirTab extractAir = new ExtractAirTab(ExtractDeviceVM);
                     paletteSet.AddVisual("Extract air", extractAir);
-                    ElectricProductsTab lights = new ElectricProductsTab(this.LightVM);
+                    ElectricProductsTab lights = new ElectricProductsTab(LightVM);
                     paletteSet.AddVisual("Electric device", lights);
-                    OtherPartTab otherPart = new OtherPartTab(this.OtherPartVM);
+                    OtherPartTab otherPart = new OtherPartTab(OtherPartVM);
                     paletteSet.AddVisual("Other Parts", otherPart);
                     ExportTab exportTab = new ExportTab();
                     paletteSet.AddVisual("Export", exportTab);
