@@ -75,10 +75,10 @@ namespace Brarania.AddinApplication
                 ImportTab importTab = new ImportTab();
                 paletteSet.AddVisual("Import", importTab);
 
-                paletteSet.PaletteActivated += (Activated);
+                paletteSet.PaletteActivated += Activated;
                 paletteSet.Visible = true;
                 paletteSet.Size = new System.Drawing.Size(850, 600);
-                paletteSet.DockEnabled = (DockSides)(DockSides.Left | DockSides.Right);
+                paletteSet.DockEnabled = DockSides.Left | DockSides.Right;
                 paletteSet.Dock = DockSides.Left;
             }
             catch (Exception)

@@ -10,7 +10,7 @@ namespace BelviLix.Plugins.AutoCAD
     {
         public bool CanExecute(object parameter)
         {
-            return (parameter is RibbonButton && !string.IsNullOrEmpty(((RibbonItem)(parameter as RibbonButton)).Name));
+            return (parameter is RibbonButton && !string.IsNullOrEmpty((parameter as RibbonButton).Name));
         }
         public event EventHandler CanExecuteChanged
         {
@@ -23,7 +23,7 @@ namespace BelviLix.Plugins.AutoCAD
             if (doc != null && parameter is RibbonButton)
             {
                 RibbonButton button = parameter as RibbonButton;
-                doc.SendStringToExecute(((RibbonCommandItem)button).CommandParameter + " ", true, false, false);
+                doc.SendStringToExecute(button.CommandParameter + " ", true, false, false);
             }
         }
     }
