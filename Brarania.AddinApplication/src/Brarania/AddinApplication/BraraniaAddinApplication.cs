@@ -301,11 +301,9 @@ namespace Brarania.AddinApplication
             }
         }
 
-        private RibbonPanel GetPluginRibbonPanel(string PanelTitle)
+        private RibbonPanel GetPluginRibbonPanel(string panelTitle)
         {
             string pluginTabTitle = "BelviLix Plugins";
-
-            string panelTitle = PanelTitle;
 
             RibbonControl ribbonControl = ComponentManager.Ribbon;
 
@@ -401,13 +399,13 @@ namespace Brarania.AddinApplication
                 button.Size = RibbonItemSize.Large;
                 button.Orientation = Orientation.Vertical;
                 button.CommandHandler = new AutoCADCommandHandler();
-                RibbonToolTip toolt = new RibbonToolTip();
-                toolt.Title = buttonName;
-                toolt.Content = toolTip;
-                toolt.ExpandedContent = longDescription;
-                toolt.ExpandedImage = toolTipImage;
-                toolt.IsHelpEnabled = false;
-                button.ToolTip = toolt;
+                RibbonToolTip ribbonToolTip = new RibbonToolTip();
+                ribbonToolTip.Title = buttonName;
+                ribbonToolTip.Content = toolTip;
+                ribbonToolTip.ExpandedContent = longDescription;
+                ribbonToolTip.ExpandedImage = toolTipImage;
+                ribbonToolTip.IsHelpEnabled = false;
+                button.ToolTip = ribbonToolTip;
                 button.IsToolTipEnabled = true;
                 bool isFound = false;
                 foreach (RibbonItem item in items)
