@@ -64,11 +64,11 @@ namespace Brarania.Application.ViewModels
 
         private List<string> m_numConnectionsOptions;
         private string m_numOfConnections;
-        private List<DeviceInfo> m_deviceFamiles;
+        private List<DeviceInfo> m_deviceFamilies;
         private List<DeviceInfo> m_deviceSizes;
         private Boolean can_set_cassettes;
         private int mNumberOfCassettes;
-        private List<int> m_CassetteQuanties;
+        private List<int> m_CassetteQuantities;
         /// <summary>
         /// Counts the previews started, so only the latest one's picture is shown.
         /// </summary>
@@ -139,8 +139,8 @@ namespace Brarania.Application.ViewModels
         {
             get
             {
-                if (airside == eAirSide.SupplyAir && (QPDProduct)m_CurrentDeviceSize != null && ((QPDProduct)m_CurrentDeviceSize).ProductCode != null &&
-                    ((QPDProduct)m_CurrentDeviceSize).ProductCode.Contains("Supply air unit"))
+                if (airside == eAirSide.SupplyAir && m_CurrentDeviceSize != null && m_CurrentDeviceSize.ProductCode != null &&
+                    m_CurrentDeviceSize.ProductCode.Contains("Supply air unit"))
                     return Visibility.Visible;
                 else
                     return Visibility.Collapsed;
@@ -178,19 +178,19 @@ namespace Brarania.Application.ViewModels
             }
             set
             {
-                if ((QPDProduct)value != m_CurrentDeviceSize)
+                if (value != m_CurrentDeviceSize)
                 {
                     m_CurrentDeviceSize = value;
 
                     CanSetCassettes = IsCassettesComboEnabled();
 
-                    if ((QPDProduct)m_CurrentDeviceSize != null)
+                    if (m_CurrentDeviceSize != null)
                     {
                         m_CurrentDeviceSize.UserGivenReqAirFlow = new AirFlow(RequiredAirflow, AirFlowUnits.l_s);
 
                         // Reads the family's product code, so a non-null size can only be set
                         // after a family has been chosen.
-                        if (((QPDProduct)CurrentDeviceFamily).ProductCode.Contains("Exhaust spigot"))
+                        if (CurrentDeviceFamily.ProductCode.Contains("Exhaust spigot"))
                         {
                             m_CurrentDeviceSize.SpecificAirFlow = new AirFlow(SpecificAirFlow, AirFlowUnits.l_s);
                             m_CurrentDeviceSize.NumberOfConnections = NumOfConnections;
@@ -203,11 +203,11 @@ namespace Brarania.Application.ViewModels
                             // example, NF = "3" gives choices 1 to 3 and a count of 3.
                             if (CanSetCassettes)
                             {
-                                CassetteQuantaties = GetCassetteQuantaties();
-                                int t = 1;
-                                if (Int32.TryParse(((QPDProduct)m_CurrentDeviceSize).GenerateQpdParamsDic()["NF"], out t))
+                                CassetteQuantities = GetCassetteQuantities();
+                                int cassetteCount = 1;
+                                if (Int32.TryParse(m_CurrentDeviceSize.GenerateQpdParamsDic()["NF"], out cassetteCount))
                                 {
-                                    NumberOfCassettes = t;
+                                    NumberOfCassettes = cassetteCount;
                                 }
                             }
 
@@ -241,13 +241,13 @@ namespace Brarania.Application.ViewModels
             }
             set
             {
-                if ((QPDProduct)value != mCurrentDeviceFamily)
+                if (value != mCurrentDeviceFamily)
                 {
                     mCurrentDeviceFamily = value;
                     GetAllDeviceSizes();
                     CurrentDeviceSize = null;
                     OnPropertyChanged("CurrentDeviceFamily");
-                    if (((QPDProduct)mCurrentDeviceFamily).ProductCode == "Exhaust spigot")
+                    if (mCurrentDeviceFamily.ProductCode == "Exhaust spigot")
                     {
                         SpecificFlowVisibility = true;
                         ExhaustSpigotExpanderEnabled = true;
@@ -293,7 +293,7 @@ namespace Brarania.Application.ViewModels
 
                     mRequiredAirflow = value;
 
-                    if ((QPDProduct)m_CurrentDeviceSize != null)
+                    if (m_CurrentDeviceSize != null)
                     {
                         m_CurrentDeviceSize.UserGivenReqAirFlow.SetValue(value, AirFlowUnits.l_s);
                     }
@@ -370,7 +370,7 @@ namespace Brarania.Application.ViewModels
 
                     mSpecificAirFlow = value;
 
-                    if ((QPDProduct)m_CurrentDeviceSize != null)
+                    if (m_CurrentDeviceSize != null)
                     {
                         m_CurrentDeviceSize.SpecificAirFlow.SetValue(value, AirFlowUnits.l_s);
                     }
@@ -386,14 +386,14 @@ namespace Brarania.Application.ViewModels
         /// </summary>
         public DeviceInfo FindDeviceFamily(String productCode)
         {
-            foreach (DeviceInfo device in DeviceFamilies)
+            foreach (DeviceInfo family in DeviceFamilies)
             {
-                List<DeviceInfo> sizes = serv.GetAllDeviceSizesForFamily(device);
-                foreach (DeviceInfo d in sizes)
+                List<DeviceInfo> sizes = serv.GetAllDeviceSizesForFamily(family);
+                foreach (DeviceInfo size in sizes)
                 {
-                    if (((QPDProduct)d).ProductCode.Equals(productCode))
+                    if (size.ProductCode.Equals(productCode))
                     {
-                        return device;
+                        return family;
                     }
                 }
             }
@@ -474,7 +474,7 @@ namespace Brarania.Application.ViewModels
             {
                 if (m_numConnectionsOptions == null)
                 {
-                    m_numConnectionsOptions = new List<string>(); ;
+                    m_numConnectionsOptions = new List<string>();
                     m_numConnectionsOptions.Add("");
                     m_numConnectionsOptions.Add("1");
                     m_numConnectionsOptions.Add("2");
@@ -509,7 +509,7 @@ namespace Brarania.Application.ViewModels
                 {
                     m_numOfConnections = value;
 
-                    if ((QPDProduct)m_CurrentDeviceSize != null)
+                    if (m_CurrentDeviceSize != null)
                     {
                         m_CurrentDeviceSize.NumberOfConnections = value;
                     }
@@ -525,17 +525,17 @@ namespace Brarania.Application.ViewModels
         {
             get
             {
-                if (m_deviceFamiles == null)
+                if (m_deviceFamilies == null)
                 {
                     GetAllDeviceFamilies();
                 }
-                return m_deviceFamiles;
+                return m_deviceFamilies;
             }
             set
             {
-                if (m_deviceFamiles != value)
+                if (m_deviceFamilies != value)
                 {
-                    m_deviceFamiles = value;
+                    m_deviceFamilies = value;
                     OnPropertyChanged("DeviceFamilies");
                 }
                 
@@ -584,7 +584,7 @@ namespace Brarania.Application.ViewModels
 
                     if (!can_set_cassettes)
                     {
-                        this.NumberOfCassettes = 0;
+                        NumberOfCassettes = 0;
                     }
                 }
             }
@@ -604,7 +604,7 @@ namespace Brarania.Application.ViewModels
                 {
                     mNumberOfCassettes = value;
 
-                    if ((QPDProduct)m_CurrentDeviceSize != null)
+                    if (m_CurrentDeviceSize != null)
                     {
                         m_CurrentDeviceSize.NumberOfCassettes = mNumberOfCassettes;
                     }
@@ -655,8 +655,8 @@ namespace Brarania.Application.ViewModels
         /// </summary>
         private Boolean IsCassettesComboEnabled()
         {
-            if ((QPDProduct)m_CurrentDeviceSize != null && ((QPDProduct)m_CurrentDeviceSize).ProductCode != null &&
-                ((QPDProduct)m_CurrentDeviceSize).ProductCode.Contains("Cyklotec"))
+            if (m_CurrentDeviceSize != null && m_CurrentDeviceSize.ProductCode != null &&
+                m_CurrentDeviceSize.ProductCode.Contains("Cyklotec"))
                 return true;
             else
                 return false;
@@ -672,24 +672,24 @@ namespace Brarania.Application.ViewModels
         /// </summary>
         public void GetAllDeviceSizes()
         {
-            if ((QPDProduct)mCurrentDeviceFamily != null)
+            if (mCurrentDeviceFamily != null)
                 DeviceSizes = serv.GetAllDeviceSizesForFamily(mCurrentDeviceFamily);
         }
 
-        public List<int> CassetteQuantaties
+        public List<int> CassetteQuantities
         {
             get
             {
-                if (m_CassetteQuanties == null)
-                    m_CassetteQuanties = GetCassetteQuantaties();
-                return m_CassetteQuanties;
+                if (m_CassetteQuantities == null)
+                    m_CassetteQuantities = GetCassetteQuantities();
+                return m_CassetteQuantities;
             }
             set
             {
-                if (m_CassetteQuanties != value)
+                if (m_CassetteQuantities != value)
                 {
-                    m_CassetteQuanties = value;
-                    OnPropertyChanged("CassetteQuantaties");
+                    m_CassetteQuantities = value;
+                    OnPropertyChanged("CassetteQuantities");
                 }
             }
         }
@@ -699,19 +699,19 @@ namespace Brarania.Application.ViewModels
         /// key or a non-numeric value gives [1]. For example, "4" gives [1, 2, 3, 4], while "0"
         /// gives an empty list because Enumerable.Range(1, 0) is empty.
         /// </summary>
-        public List<int> GetCassetteQuantaties()
+        public List<int> GetCassetteQuantities()
         {
             int numCassettes = 1;
-            string numCas = "1";
+            string numCassettesText = "1";
 
-            if ((QPDProduct)m_CurrentDeviceSize != null &&
-                m_CurrentDeviceSize.GenerateQpdParamsDic().TryGetValue("NF", out numCas))
+            if (m_CurrentDeviceSize != null &&
+                m_CurrentDeviceSize.GenerateQpdParamsDic().TryGetValue("NF", out numCassettesText))
             {
-                int temp = 1;
+                int parsedCount = 1;
 
-                if (Int32.TryParse(numCas, out temp))
+                if (Int32.TryParse(numCassettesText, out parsedCount))
                 {
-                    numCassettes = temp;
+                    numCassettes = parsedCount;
                 }
             }
 
@@ -737,7 +737,7 @@ namespace Brarania.Application.ViewModels
         /// </summary>
         private bool CanExecutePlaceDeviceInCadCommand(Object parameter)
         {
-            if ((QPDProduct)m_CurrentDeviceSize != null && mRequiredAirflow >= 0)
+            if (m_CurrentDeviceSize != null && mRequiredAirflow >= 0)
             {
                 if (m_specificFlowVisibility)
                 {
@@ -799,7 +799,7 @@ namespace Brarania.Application.ViewModels
 
         public Boolean CanDrawPicture()
         {
-            return (QPDProduct)m_CurrentDeviceSize != null && (QPDProduct)mCurrentDeviceFamily != null;
+            return m_CurrentDeviceSize != null && mCurrentDeviceFamily != null;
         }
 
         /// <summary>
@@ -816,21 +816,21 @@ namespace Brarania.Application.ViewModels
             int drawing = ++m_Drawings;
             if(CanDrawPicture())
             {
-                DeviceInfo deviceClone = Welvidor.GlobalEntities.Utils.DeepClone(m_CurrentDeviceSize);
+                DeviceInfo deviceClone = Utils.DeepClone(m_CurrentDeviceSize);
                 Task.Factory.StartNew(() =>
                     {
-                        BitmapImage temp = new BitmapImage();
-                        if ((QPDProduct)deviceClone != null)
+                        BitmapImage picture = new BitmapImage();
+                        if (deviceClone != null)
                         {
-                            ServiceUtils serv = new ServiceUtils();
-                            serv.GetPicture(deviceClone, true, true);
-                            temp.BeginInit();
-                            temp.StreamSource = new System.IO.MemoryStream(deviceClone.Image.ToArray());
-                            temp.EndInit();
+                            ServiceUtils serviceUtils = new ServiceUtils();
+                            serviceUtils.GetPicture(deviceClone, true, true);
+                            picture.BeginInit();
+                            picture.StreamSource = new System.IO.MemoryStream(deviceClone.Image.ToArray());
+                            picture.EndInit();
                             deviceClone.Image.Close();
-                            temp.Freeze();
+                            picture.Freeze();
                         }
-                        return temp;
+                        return picture;
                     }).ContinueWith((earlierTask) =>
                     {
                         if (earlierTask.Exception == null)
@@ -865,12 +865,12 @@ namespace Brarania.Application.ViewModels
         {
             m_CurrentDeviceSize.IsAdditionalText = IsAdditionalText;
             m_CurrentDeviceSize.IsLockedDp = IsLockedDp;
-            if (((QPDProduct)m_CurrentDeviceSize).ProductCode.Contains("spigot"))
+            if (m_CurrentDeviceSize.ProductCode.Contains("spigot"))
             {
                 m_CurrentDeviceSize.CATMode0 = true;
             }
 
-            if ((QPDProduct)m_CurrentDeviceSize != null)
+            if (m_CurrentDeviceSize != null)
             {
                 serv.QpdServiceImpl.ExportQpdProductToAutocad<DeviceInfo, DeviceInfo>(m_CurrentDeviceSize, new BraraniaSelializer<DeviceInfo>(), OldDeviceHandle);
             }
