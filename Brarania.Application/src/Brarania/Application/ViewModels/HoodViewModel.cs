@@ -31,9 +31,9 @@ namespace Brarania.Application.ViewModels
         private int m_Drawings;
         public HoodViewModel()
         {
-            IErrorHandler e = new ErrorHandler();
+            IErrorHandler errorHandler = new ErrorHandler();
             hoodBuildInfo = new HoodBuildInfo();
-            serv = new HoodService(e);
+            serv = new HoodService(errorHandler);
             PlaceHoodInCadCommand = new RelayCommand(PlaceHoodInCad, CanExecutePlaceHoodInCadCommand);
             CancelUpdateCommand = new RelayCommand(CancelUpdate);
             Image = new BitmapImage(new Uri(InstallationInfo.GetInstance().GetInstallationDirectory() + @"\Resources\noImage.gif"));
@@ -42,7 +42,7 @@ namespace Brarania.Application.ViewModels
         private bool checkBoxChecked;
 
 
-        public System.Windows.Visibility CancelButtonsVisibility
+        public Visibility CancelButtonsVisibility
         {
             get
             {
@@ -145,9 +145,9 @@ namespace Brarania.Application.ViewModels
             }
         }
 
-        private string n_materialID = "1";
-        private string n_materialForSidesID = "82";
-        private string n_materialForRoofID = "69";
+        private string m_materialID = "1";
+        private string m_materialForSidesID = "82";
+        private string m_materialForRoofID = "69";
 
         public List<Material> Materials
         {
@@ -274,9 +274,9 @@ namespace Brarania.Application.ViewModels
             {
                 if (this.HoodWidthRight != value && !mCurrentHood.ProductCode.ToUpper().Contains("-L-LEFT"))
                 {
-                    var val = m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - value - (m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthRight.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthLeft.GetValue(LengthUnits.mm));
+                    var widthLeft = m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - value - (m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthRight.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthLeft.GetValue(LengthUnits.mm));
                     m_hoodBuildInfo.WidthRight.SetValue(value, LengthUnits.mm);
-                    m_hoodBuildInfo.WidthLeft.SetValue(val, LengthUnits.mm);
+                    m_hoodBuildInfo.WidthLeft.SetValue(widthLeft, LengthUnits.mm);
                     OnPropertyChanged("HoodWidthRight");
                     OnPropertyChanged("HoodWidthLeft");
                     this.DrawPicture();
@@ -290,9 +290,9 @@ namespace Brarania.Application.ViewModels
             {
                 if (this.HoodWidthLeft != value && !mCurrentHood.ProductCode.ToUpper().Contains("-L-RIGHT"))
                 {
-                    var val = m_hoodBuildInfo.WidthRight.GetValue(LengthUnits.mm) + value + (m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthRight.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthLeft.GetValue(LengthUnits.mm));
+                    var length = m_hoodBuildInfo.WidthRight.GetValue(LengthUnits.mm) + value + (m_hoodBuildInfo.Length.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthRight.GetValue(LengthUnits.mm) - m_hoodBuildInfo.WidthLeft.GetValue(LengthUnits.mm));
                     m_hoodBuildInfo.WidthLeft.SetValue(value, LengthUnits.mm);
-                    m_hoodBuildInfo.Length.SetValue(val, LengthUnits.mm);
+                    m_hoodBuildInfo.Length.SetValue(length, LengthUnits.mm);
                     OnPropertyChanged("HoodWidthLeft");
                     OnPropertyChanged("HoodLength");
                     this.DrawPicture();
@@ -345,13 +345,13 @@ namespace Brarania.Application.ViewModels
         {
             get
             {
-                return this.n_materialID;
+                return this.m_materialID;
             }
             set
             {
                 if (this.MaterialID != value)
                 {
-                    this.n_materialID = hoodBuildInfo.MaterialID = value;
+                    this.m_materialID = hoodBuildInfo.MaterialID = value;
                     OnPropertyChanged("MaterialID");
                     this.DrawPicture();
                 }
@@ -362,15 +362,15 @@ namespace Brarania.Application.ViewModels
         {
             get
             {
-                return this.n_materialForSidesID;
+                return this.m_materialForSidesID;
             }
             set
             {
 
-                var val = this.ValidateMaterial(value);
-                if (this.MaterialForSidesID != val)
+                var materialID = this.ValidateMaterial(value);
+                if (this.MaterialForSidesID != materialID)
                 {
-                    this.n_materialForSidesID = hoodBuildInfo.MaterialForSidesID = val;
+                    this.m_materialForSidesID = hoodBuildInfo.MaterialForSidesID = materialID;
                     OnPropertyChanged("MaterialForSidesID");
                     this.DrawPicture();
                 }
@@ -379,17 +379,17 @@ namespace Brarania.Application.ViewModels
 
         private string ValidateMaterial(string value)
         {
-            var val = value;
-            switch (val)
+            var materialID = value;
+            switch (materialID)
             {
                 case "R":
-                    val = "82";
+                    materialID = "82";
                     break;
                 case "E":
-                    val = "69";
+                    materialID = "69";
                     break;
             }
-            return val;
+            return materialID;
         }
 
 
@@ -397,14 +397,14 @@ namespace Brarania.Application.ViewModels
         {
             get
             {
-                return this.n_materialForRoofID;
+                return this.m_materialForRoofID;
             }
             set
             {
-                var val = this.ValidateMaterial(value);
-                if (this.MaterialForRoofID != val)
+                var materialID = this.ValidateMaterial(value);
+                if (this.MaterialForRoofID != materialID)
                 {
-                    this.n_materialForRoofID = hoodBuildInfo.MaterialForRoofID = val;
+                    this.m_materialForRoofID = hoodBuildInfo.MaterialForRoofID = materialID;
                     OnPropertyChanged("MaterialForRoofID");
                     this.DrawPicture();
                 }
@@ -429,7 +429,7 @@ namespace Brarania.Application.ViewModels
             private set { }
         }
 
-        public System.Windows.Visibility ExtraVisibilityLength
+        public Visibility ExtraVisibilityLength
         {
             get
             {
@@ -439,7 +439,7 @@ namespace Brarania.Application.ViewModels
             }
             private set { }
         }
-        public System.Windows.Visibility ExtraVisibilityRight
+        public Visibility ExtraVisibilityRight
         {
             get
             {
@@ -448,7 +448,7 @@ namespace Brarania.Application.ViewModels
             }
             private set { }
         }
-        public System.Windows.Visibility ExtraVisibilityLeft
+        public Visibility ExtraVisibilityLeft
         {
             get
             {
@@ -457,7 +457,7 @@ namespace Brarania.Application.ViewModels
             }
             private set { }
         }
-        public System.Windows.Visibility ExtraRightVisibility
+        public Visibility ExtraRightVisibility
         {
             get
             {
@@ -472,7 +472,7 @@ namespace Brarania.Application.ViewModels
                 return visible;
             }
         }
-        public System.Windows.Visibility ExtraLeftVisibility
+        public Visibility ExtraLeftVisibility
         {
             get
             {
@@ -487,17 +487,17 @@ namespace Brarania.Application.ViewModels
                 return visible;
             }
         }
-        public System.Windows.Visibility VisibilityMaterial
+        public Visibility VisibilityMaterial
         {
             get
             {
                 switch (VisibilityExtraMaterial)
                 {
-                    case System.Windows.Visibility.Visible:
+                    case Visibility.Visible:
                         return Visibility.Collapsed;
-                    case System.Windows.Visibility.Collapsed:
+                    case Visibility.Collapsed:
                         return Visibility.Visible;
-                    case System.Windows.Visibility.Hidden:
+                    case Visibility.Hidden:
                         return Visibility.Hidden;
                     default:
                         return Visibility.Visible;
@@ -505,7 +505,7 @@ namespace Brarania.Application.ViewModels
             }
             private set { }
         }
-        public System.Windows.Visibility VisibilityExtraMaterial
+        public Visibility VisibilityExtraMaterial
         {
             get
             {
@@ -531,8 +531,8 @@ namespace Brarania.Application.ViewModels
                     if (hood != null)
                     {
                         hood.hoodBuildInfo = buildInfo;
-                        ServiceUtils su = new ServiceUtils();
-                        su.GetPicture<Hood>(hood, true, true);
+                        ServiceUtils serviceUtils = new ServiceUtils();
+                        serviceUtils.GetPicture<Hood>(hood, true, true);
 
                         image.BeginInit();
                         image.StreamSource = new System.IO.MemoryStream(hood.Image.ToArray());
