@@ -320,15 +320,15 @@ namespace Brarania.Application.ViewModels
                 {
                     String mounting = MountingConverter.ConvertMounting(SelectedMountingType.ToString(), false);
                     String[] splitted = mounting.Split(' ');
-                    List<Light> tempLights = mLights.Where(l => l.QpdServerID != null && splitted.All(l.QpdServerID.Contains)).ToList();
+                    List<Light> mountedLights = mLights.Where(l => l.QpdServerID != null && splitted.All(l.QpdServerID.Contains)).ToList();
                     if (SelectedProductType == eElectricProductType.Light && 
                         mCurrentElectricProduct is Light && 
-                        !tempLights.Contains<ElectricProduct>(CurrentElectricProduct))
+                        !mountedLights.Contains<ElectricProduct>(CurrentElectricProduct))
                     {
-                        CurrentElectricProduct = tempLights.FirstOrDefault();
+                        CurrentElectricProduct = mountedLights.FirstOrDefault();
                     }
 
-                    return tempLights;
+                    return mountedLights;
                 }
                 else
                 {
@@ -475,8 +475,8 @@ namespace Brarania.Application.ViewModels
         {
             get
             {
-                List<string> types = new List<string>() { "A", "B", "C", "D", "E", "F", "G", "H", "I", "J" };
-                return types.ToArray();
+                List<string> signs = new List<string>() { "A", "B", "C", "D", "E", "F", "G", "H", "I", "J" };
+                return signs.ToArray();
             }
         }
 
@@ -484,26 +484,25 @@ namespace Brarania.Application.ViewModels
         {
             if (CanDrawPicture())
             {
-                var btm = new BitmapImage();
+                var picture = new BitmapImage();
 
-                ElectricProduct tmp = Utils.DeepClone(mCurrentElectricProduct);
+                ElectricProduct productClone = Utils.DeepClone(mCurrentElectricProduct);
 
-                if (tmp != null)
+                if (productClone != null)
                 {
-                    new ServiceUtils().GetPicture(tmp, true, true);
-                    btm.BeginInit();
-                    btm.StreamSource = new MemoryStream(tmp.Image.ToArray());
-                    btm.EndInit();
-                    tmp.Image.Close();
-                    btm.Freeze();
+                    new ServiceUtils().GetPicture(productClone, true, true);
+                    picture.BeginInit();
+                    picture.StreamSource = new MemoryStream(productClone.Image.ToArray());
+                    picture.EndInit();
+                    productClone.Image.Close();
+                    picture.Freeze();
                 }
 
-                this.Image = btm;
+                Image = picture;
             }
             else
             {
-                Uri imageuri = new Uri(InstallationInfo.GetInstance().GetInstallationDirectory() + "\\Resources\\noImage.gif");
-                this.Image = new BitmapImage(imageuri);
+                Image = new BitmapImage(new Uri(InstallationInfo.GetInstance().GetInstallationDirectory() + "\\Resources\\noImage.gif"));
             }
         }
 
@@ -576,7 +575,7 @@ namespace Brarania.Application.ViewModels
 
         private bool CanExecutePlaceElectricProductInCadCommand(object parameter)
         {
-            return mCurrentElectricProduct == null ? false : mCurrentElectricProduct.QpdServerID == null ? false : true;
+            return mCurrentElectricProduct != null && mCurrentElectricProduct.QpdServerID != null;
         }
 
     }
