@@ -97,8 +97,7 @@ namespace Brarania.Application.ViewModels
                     }
                     sb.AppendLine();
                 }
-                string errorMessage = sb.ToString();
-                m_ErrorHandler.AddError(new Exception(errorMessage));
+                m_ErrorHandler.AddError(new Exception(sb.ToString()));
             }
             catch (Exception ex)
             {
@@ -306,7 +305,7 @@ namespace Brarania.Application.ViewModels
 
 		/// <summary>
 		/// Settings are saved before the import, so they persist even if the import fails. The
-		/// importer runs on the calling thread. PacketImportFinished runs on both the success and
+		/// importer runs on the calling thread. PackageImportFinished runs on both the success and
 		/// failure paths, so IsImporting is reset either way.
 		/// </summary>
 		public void ImportPackage(object parameter)
@@ -323,12 +322,12 @@ namespace Brarania.Application.ViewModels
 
 				importer.ImportPackageToBelviLix(ImportInfo, m_Package);
 
-				PacketImportFinished();
+				PackageImportFinished();
 			}
 			catch (Exception ex)
 			{
 				HandleErrors(ex);
-				PacketImportFinished();
+				PackageImportFinished();
 			}
 		}
 
@@ -344,7 +343,7 @@ namespace Brarania.Application.ViewModels
 				|| m_ImportInfo.supplySystem == null
 				|| m_ImportInfo.extractSystem == null
 				|| string.IsNullOrEmpty(m_ImportInfo.UserCode)
-				|| Isnumeric(m_ImportInfo.UserCode)
+				|| IsNumeric(m_ImportInfo.UserCode)
 				|| m_ImportInfo.UserCode.Length > 10)
 			{
 				return false;
@@ -353,14 +352,14 @@ namespace Brarania.Application.ViewModels
 			return true;
 		}
 
-		private void PacketImportFinished()
+		private void PackageImportFinished()
 		{
 			this.IsImporting = false;
 			this.OnPropertyChanged("BusyIndVis");
 			this.OnPropertyChanged("EnableAddHoodButton");
 		}
 
-		private bool Isnumeric(string str)
+		private bool IsNumeric(string str)
 		{
 			Double result;
 			return Double.TryParse(m_ImportInfo.UserCode, out result);
@@ -412,19 +411,19 @@ namespace Brarania.Application.ViewModels
 		/// </summary>
 		private void CalculateInstallationHeight()
 		{
-			Hood h = null;
+			Hood hood = null;
 			try
 			{
 				foreach(QPDProduct product in m_Package.products)
 				{
 					if(product.GetType() == typeof(Hood))
 					{
-						h = (Hood) product;
+						hood = (Hood) product;
 						break;
 					}
 				}
 
-				string qpdParams = h.QpdParams;
+				string qpdParams = hood.QpdParams;
 				int startIndex = qpdParams.IndexOf("H=");
 				startIndex += "H=".Length;
 				int endIndex = qpdParams.IndexOf(';', startIndex);
