@@ -16,7 +16,7 @@ namespace Brarania.Application.ViewModels
 
         public FileTabViewModel()
         {          
-            GetObjectsFromCad = new RelayCommand(ImporObjectsFromCAD, CanImport);
+            GetObjectsFromCad = new RelayCommand(ImportObjectsFromCAD, CanImport);
             SaveAsCommand = new RelayCommand(SaveAs);
             ErrorVisibility = Visibility.Hidden;
         }
@@ -59,12 +59,12 @@ namespace Brarania.Application.ViewModels
 
         #region methods
 
-        public void ImporObjectsFromCAD(object parameter)
+        public void ImportObjectsFromCAD(object parameter)
         {
             ProductPackageService service = new ProductPackageService(new ErrorHandler());
             m_ProductPackage = null;
             OnPropertyChanged("IsSaveAsEnabled");
-            var context = System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext();
+            var context = TaskScheduler.FromCurrentSynchronizationContext();
             
             m_ProductPackage = service.ImportObjectsFromCAD(context);
             if (m_ProductPackage != null)

@@ -191,16 +191,16 @@ namespace Brarania.Application.ViewModels
 			// The first template with the matching geometry is changed in place, so it keeps the
 			// last dimensions used. Dim3 is copied even when it is hidden. If no template matches,
 			// nothing is exported and the handle is kept.
-			Obstacle o = obstacles.Find((Obstacle gr) => gr.GeometryType == Geometry);
-			if (o != null)
+			Obstacle obstacle = obstacles.Find((Obstacle template) => template.GeometryType == Geometry);
+			if (obstacle != null)
 			{
-				o.dim1 = Dim1;
-				o.dim2 = Dim2;
-				o.dim3 = Dim3;
+				obstacle.dim1 = Dim1;
+				obstacle.dim2 = Dim2;
+				obstacle.dim3 = Dim3;
 
 				// The handle is passed as it stands and then cleared, so the next placement starts
 				// in Export mode.
-				serv.QpdServiceImpl.ExportQpdProductToAutocad(o, new BusinessLayerLogic.BraraniaSelializer<Obstacle>(), OldDeviceHandle);
+				serv.QpdServiceImpl.ExportQpdProductToAutocad(obstacle, new BraraniaSelializer<Obstacle>(), OldDeviceHandle);
 
 				OldDeviceHandle = null;
 			}

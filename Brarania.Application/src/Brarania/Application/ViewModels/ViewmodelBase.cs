@@ -39,7 +39,7 @@ namespace Brarania.Application.ViewModels
 		{
 
 		}
-		protected static object lockker = new object();
+		protected static object locker = new object();
 		public BitmapImage Image
 		{
 			get
