@@ -73,7 +73,7 @@ namespace BelviLix.Plugins
             // Arguments are the platform, the quoted plug-in name (so a name with spaces stays one
             // argument) and the GUID. WaitForExit blocks the calling thread until the checker
             // finishes.
-            using (Process updaterProcess = System.Diagnostics.Process.Start(executable, platform + " \"" + pluginName + "\" " + pluginGuid))
+            using (Process updaterProcess = Process.Start(executable, platform + " \"" + pluginName + "\" " + pluginGuid))
             {
                 updaterProcess.WaitForExit();
                 updatesChecked = true;
@@ -85,7 +85,7 @@ namespace BelviLix.Plugins
         {
             // A missing subkey returns an empty string rather than throwing, and a missing value
             // returns null; Check treats both as no GUID.
-            using (RegistryKey pluginRegistrySubKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Brarania\\" + pluginsRegistrySubKey))
+            using (RegistryKey pluginRegistrySubKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Brarania\\" + pluginsRegistrySubKey))
             {
                 if (pluginRegistrySubKey != null)
                 {
@@ -100,7 +100,7 @@ namespace BelviLix.Plugins
             // Both the fixed platform key and the plug-in subkey beneath it must exist; a miss at
             // either level returns an empty string.
             string RVTplatformRegistryKeyName = "Software\\Welvidor Oy\\Plugins\\ForRevit";
-            using (RegistryKey platformRegistrySubKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(RVTplatformRegistryKeyName))
+            using (RegistryKey platformRegistrySubKey = Registry.LocalMachine.OpenSubKey(RVTplatformRegistryKeyName))
             {
                 if (platformRegistrySubKey != null)
                 {

@@ -74,14 +74,14 @@ namespace Brarania.Application.Model
 				UserCode = (string)Registry.GetValue(keyName, UserCode_RegValueName, "");
 
 				string instHeightString = (string)Registry.GetValue(keyName, Installation_Height_RegValueName, 0);
-				double instH = 0.0;
-				Double.TryParse(instHeightString, out instH);
-				InstallationHeight_mm = instH;
+				double height = 0.0;
+				Double.TryParse(instHeightString, out height);
+				InstallationHeight_mm = height;
 
 				string hoodHeightString = (string)Registry.GetValue(keyName, LowestEdgeOfTheHood_RegValueName, 0);
-				instH = 0.0;
-				Double.TryParse(hoodHeightString, out instH);
-				LowestEdge_mm = instH;
+				height = 0.0;
+				Double.TryParse(hoodHeightString, out height);
+				LowestEdge_mm = height;
 
 				string supString = (string)Registry.GetValue(keyName, SupplySystemRegValueName, "");
 				BelviLixSystem supSystem = supplysystems.Where(item => item.Title == supString).FirstOrDefault();
