@@ -45,16 +45,12 @@ namespace IxlaRel
             HoodWidthExtraValue.SelectAll();
         }
 
-        /// <summary>
-        /// The markup attaches this handler to HoodWidthRightValue, the same box it selects,
-        /// despite the handler's name.
-        /// </summary>
-        private void HoodWidthExtraRightValue_GotFocus(object sender, System.Windows.RoutedEventArgs e)
+        private void HoodWidthRightValue_GotFocus(object sender, System.Windows.RoutedEventArgs e)
         {
             HoodWidthRightValue.SelectAll();
         }
 
-        private void HoodWidthExtraLeftValue_GotFocus(object sender, System.Windows.RoutedEventArgs e)
+        private void HoodWidthLeftValue_GotFocus(object sender, System.Windows.RoutedEventArgs e)
         {
             HoodWidthLeftValue.SelectAll();
         }

@@ -142,8 +142,8 @@ namespace Brarania.BelviLix.Importer
                 string.Empty, product.ProductCode, string.Empty);
 
             string parameters = product.GenerateQPDParams();
-            MemoryStream qm = new QpdProductManager(ManufacturerID).GetQmodelAsStream(product.QpdServerID, parameters);
-            MagiComPartsUtils.SetGeometryForCustomObject(handle, qm, parameters);
+            MemoryStream qmodel = new QpdProductManager(ManufacturerID).GetQmodelAsStream(product.QpdServerID, parameters);
+            MagiComPartsUtils.SetGeometryForCustomObject(handle, qmodel, parameters);
             return handle;
         }
 
