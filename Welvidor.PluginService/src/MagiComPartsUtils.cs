@@ -5,7 +5,6 @@ using System.Windows.Media.Media3D;
 using System.IO;
 using System.Xml;
 using Welvidor;
-using Welvidor;
 using System.Globalization;
 
 namespace Welvidor.PluginService
