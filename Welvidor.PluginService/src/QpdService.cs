@@ -31,7 +31,7 @@ namespace Welvidor.PluginService
         private readonly string m_ApplicationName;
         private readonly string m_ApplicationTempFolder;
 
-        private static object lockker = new object();
+        private static object locker = new object();
         private static int m_HowManyDevicesHasBeenImported = 0;
         private static ILog Log = LogManager.GetLogger(typeof(QpdService));
 
@@ -47,7 +47,7 @@ namespace Welvidor.PluginService
             where T : IQpdProduct, new()
             where U : ProductItem
         {
-            List<T> t = new List<T>();
+            List<T> products = new List<T>();
 
             QpdProductManager QpdProdMan = new QpdProductManager(m_ManufacturerID);
 
@@ -65,10 +65,10 @@ namespace Welvidor.PluginService
                     item.QpdParams = QpdProdMan.GetQpdParams(p.ID);
                 }
 
-                t.Add(item);
+                products.Add(item);
             } // foreach
 
-            return t;
+            return products;
         }
 
         // Exports selected QPD product to Autocad.
@@ -148,10 +148,10 @@ namespace Welvidor.PluginService
                     handles.Add(OldDeviceHandle);                
                     string xdata = AutoCADUtils.GetXData(OldDeviceHandle, m_ApplicationName, "ExpData");
 
-                    var tran_obj = Serializer.DeSerialize(xdata);
-                    if(string.IsNullOrEmpty(tran_obj.InfoTextId) == false)
+                    var oldDevice = Serializer.DeSerialize(xdata);
+                    if(string.IsNullOrEmpty(oldDevice.InfoTextId) == false)
                     {
-                        handles.Add(tran_obj.InfoTextId);
+                        handles.Add(oldDevice.InfoTextId);
                     }
                     MagiComUtils.ErasePart(handles);
                 }  
@@ -159,35 +159,34 @@ namespace Welvidor.PluginService
                 /////////////////////////// INFOTEXT ////////////////////////////////
                 var textStyle = "BraraniaTextStyle";
 
-                var d = (obj as DeviceInfo);
-                if (d != null)
+                var device = (obj as DeviceInfo);
+                if (device != null)
                 {
-                    if(d.Airside == eAirSide.SupplyAir || d.Airside == eAirSide.Extract)
+                    if(device.Airside == eAirSide.SupplyAir || device.Airside == eAirSide.Extract)
                     {
-                        if(d.IsAdditionalText)
+                        if(device.IsAdditionalText)
                         {
-                            d.Position = MagiComAttributeUtils.GetPartAttribute<Point3D>(handle, "/part/position/wcs");
-                            d.Direction = MagiComAttributeUtils.GetPartAttribute<Vector3D>(handle, "/part/direction/wcs");
+                            device.Position = MagiComAttributeUtils.GetPartAttribute<Point3D>(handle, "/part/position/wcs");
+                            device.Direction = MagiComAttributeUtils.GetPartAttribute<Vector3D>(handle, "/part/direction/wcs");
 
-                            var infoTextLocation = d.GetInfoTextLocation();
+                            var infoTextLocation = device.GetInfoTextLocation();
 
                             //    // check the text alignment to make it readable (not upside down)
-                            var angle = Vector3D.AngleBetween(d.Direction, new Vector3D(1, 0, 0));
-                            if (angle > 90 || (Math.Abs(angle - 90) < 0.01 && d.Direction.Y < 0.01))
+                            var angle = Vector3D.AngleBetween(device.Direction, new Vector3D(1, 0, 0));
+                            if (angle > 90 || (Math.Abs(angle - 90) < 0.01 && device.Direction.Y < 0.01))
                             {
-                                d.Direction = new Vector3D(d.Direction.X * -1, d.Direction.Y * -1, d.Direction.Z);
+                                device.Direction = new Vector3D(device.Direction.X * -1, device.Direction.Y * -1, device.Direction.Z);
                             }
 
-                            var infoText = d.GetInfoText();
+                            var infoText = device.GetInfoText();
                             ObjectId id = AutoCADUtils.CreateMultilineText(infoText,
                                                                       infoTextLocation,
-                                                                      new Vector3d(d.Direction.X, d.Direction.Y, d.Direction.Z),
+                                                                      new Vector3d(device.Direction.X, device.Direction.Y, device.Direction.Z),
                                                                       34000,
                                                                       textStyle,
                                                                       50);
 
-                            var id_handle = id.Handle;
-                            obj.InfoTextId = Convert.ToString(id_handle.Value, 16);
+                            obj.InfoTextId = Convert.ToString(id.Handle.Value, 16);
 
                         }
                     }
@@ -219,8 +218,7 @@ namespace Welvidor.PluginService
                                                textStyle,
                                                50);
                         
-                        var id_handle = id.Handle;
-                        obj.InfoTextId = Convert.ToString(id_handle.Value, 16);
+                        obj.InfoTextId = Convert.ToString(id.Handle.Value, 16);
 
                     }
                 }
@@ -250,14 +248,13 @@ namespace Welvidor.PluginService
                                                 textStyle,
                                                 100);
 
-                        var id_handle = id.Handle;
-                        obj.InfoTextId = Convert.ToString(id_handle.Value, 16);
+                        obj.InfoTextId = Convert.ToString(id.Handle.Value, 16);
                     }
                 }
                 /////////////////////////////////////////////////////////////////////
 
-                string m_XData = Serializer.Serialize((obj as U));
-                AutoCADUtils.SetXData(handle, m_ApplicationName, "ExpData", m_XData);
+                string expData = Serializer.Serialize((obj as U));
+                AutoCADUtils.SetXData(handle, m_ApplicationName, "ExpData", expData);
 
             }
             catch (ReflectionTypeLoadException ex)
@@ -309,7 +306,7 @@ namespace Welvidor.PluginService
         public List<T> ImportQpdProductsFromAutocad<T>(ISerializer<T> Serializer, TaskScheduler backToMainThread)
             where T : IProductGeometry, IQpdProduct
         {
-            List<T> l = new List<T>();
+            List<T> products = new List<T>();
 
             AutoCADUtils.SelectObjectsRetVal retVal = AutoCADUtils.SelectObjectsRetVal.OK;
             AutocadHandles handles = AutoCADUtils.GetSelectionSet("Select Brarania objects to export", ref retVal, false);
@@ -323,8 +320,7 @@ namespace Welvidor.PluginService
                     {
                         DBObject obj = tr.GetObject(AutoCADUtils.GetObjectId(handle), OpenMode.ForRead);
 
-                        string XData = null;
-                        XData = AutoCADUtils.GetXData(handle, m_ApplicationName, "ExpData");
+                        string XData = AutoCADUtils.GetXData(handle, m_ApplicationName, "ExpData");
                         Log.InfoFormat("QpdService::ImportQpdProductsFromAutocad(): GetXData for object '{0}' = '{1}'", obj.ObjectId, XData);
 
 
@@ -338,37 +334,37 @@ namespace Welvidor.PluginService
 
                             if (item is Hood)
                             {
-                                string prmas = string.Empty;
+                                string qmodelParams = string.Empty;
                                 try
                                 {
-                                    prmas = MagiComAttributeUtils.GetPartAttribute<string>(handle, "/part/geometry/source[3]/qmodel/params");
+                                    qmodelParams = MagiComAttributeUtils.GetPartAttribute<string>(handle, "/part/geometry/source[3]/qmodel/params");
                                 }
                                 catch (Exception)
                                 {
                                     // Empty because the hood can still store the user params and geometry params.
                                 }
 
-                                if (!string.IsNullOrEmpty(prmas))
+                                if (!string.IsNullOrEmpty(qmodelParams))
                                 {
-                                    item.QpdParams = prmas;
+                                    item.QpdParams = qmodelParams;
                                 }
                                 
                             }
 
-                            l.Add(item);
+                            products.Add(item);
                         } // if -> XData
                     } // foreach -> handles
                 } // using -> transaction
             } // using -> document lock
 
-            return l;
+            return products;
         }
 
         // Import all selected Brarania qpd products.
         public List<T> SelectQpdProductFromAutocad<T>(ISerializer<T> Serializer, TaskScheduler backToMainThread)
             where T : IProductGeometry, IQpdProduct
         {
-            List<T> l = new List<T>();
+            List<T> products = new List<T>();
 
             var retVal = AutoCADUtils.SelectObjectsRetVal.OK;
             AutocadHandles handles = AutoCADUtils.GetSelectionSet("Select Brarania object for editing", ref retVal, false);
@@ -383,8 +379,7 @@ namespace Welvidor.PluginService
                     {
                         DBObject obj = tr.GetObject(AutoCADUtils.GetObjectId(handle), OpenMode.ForRead);
 
-                        string XData = null;
-                        XData = AutoCADUtils.GetXData(handle, m_ApplicationName, "ExpData");
+                        string XData = AutoCADUtils.GetXData(handle, m_ApplicationName, "ExpData");
                         Log.InfoFormat("QpdService::SelectQpdProductFromAutocad(): GetXData for object '{0}' = '{1}'", obj.ObjectId, XData);
 
 
@@ -396,13 +391,13 @@ namespace Welvidor.PluginService
                             item.Direction = MagiComAttributeUtils.GetPartAttribute<Vector3D>(handle, "/part/direction/wcs");
                             item.Normal = MagiComAttributeUtils.GetPartAttribute<Vector3D>(handle, "/part/normal/wcs");
                             item.Handle = handle;
-                            l.Add(item);
+                            products.Add(item);
                         } // if -> XData
                     } // foreach -> handles
                 } // using -> transaction
             } // using -> document lock
 
-            return l;
+            return products;
         }
 
         public int RemoveHoles(ISerializer<Hood> Serializer, TaskScheduler backToMainThread)
@@ -421,8 +416,7 @@ namespace Welvidor.PluginService
                     foreach (string handle in handles)
                     {
                         var obj = tr.GetObject(AutoCADUtils.GetObjectId(handle), OpenMode.ForWrite);
-                        string XData = null;
-                        XData = AutoCADUtils.GetXData(handle, m_ApplicationName, "ExpData");
+                        string XData = AutoCADUtils.GetXData(handle, m_ApplicationName, "ExpData");
 
                         if (!string.IsNullOrEmpty(XData))
                         {
@@ -445,8 +439,8 @@ namespace Welvidor.PluginService
                                 MemoryStream qm = qpd.GetQmodelAsStream(hood.QpdServerID, parameters);
                                 MagiComPartsUtils.SetGeometryForCustomObject(hood.Handle, qm, parameters);
 
-                                string m_XData = Serializer.Serialize(hood);
-                                AutoCADUtils.SetXData(hood.Handle, m_ApplicationName, "ExpData", m_XData);
+                                string expData = Serializer.Serialize(hood);
+                                AutoCADUtils.SetXData(hood.Handle, m_ApplicationName, "ExpData", expData);
 
                                 tr.Commit();
                             }
@@ -483,8 +477,7 @@ namespace Welvidor.PluginService
                     {
                         DBObject obj = tr.GetObject(AutoCADUtils.GetObjectId(handle), OpenMode.ForRead);
 
-                        string XData = null;
-                        XData = AutoCADUtils.GetXData(handle, m_ApplicationName, "ExpData");
+                        string XData = AutoCADUtils.GetXData(handle, m_ApplicationName, "ExpData");
 
                         if (!string.IsNullOrEmpty(XData))
                         {
@@ -522,11 +515,11 @@ namespace Welvidor.PluginService
 
         private void AddHolesToHood(Hood hood, ISerializer<Hood> Serializer)
         {
-            Autodesk.AutoCAD.ApplicationServices.Document acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-            Autodesk.AutoCAD.DatabaseServices.Database acDB = acDoc.Database;
+            Document acDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
+            Database acDB = acDoc.Database;
 
-            var flag = 1;
-            for (int i = 0; i < 4 && flag > 0; i++)
+            var lastHoleShape = 1;
+            for (int i = 0; i < 4 && lastHoleShape > 0; i++)
             {
                 using (Transaction tr = acDB.TransactionManager.StartTransaction())
                 {
@@ -534,13 +527,13 @@ namespace Welvidor.PluginService
                     var modelPsId = blocktbl[BlockTableRecord.ModelSpace];
                     BlockTableRecord btr = tr.GetObject(modelPsId, OpenMode.ForWrite) as BlockTableRecord;
 
-                    if (flag == 1)
+                    if (lastHoleShape == 1)
                     {
-                        flag = CreateHoleCircle(hood, acDoc);
+                        lastHoleShape = CreateHoleCircle(hood, acDoc);
                     }
                     else
                     {
-                        flag = CreateHoleRectangle(hood, acDoc);
+                        lastHoleShape = CreateHoleRectangle(hood, acDoc);
                     }
 
                     QpdProductManager qpd = new QpdProductManager("BelviLix plugin for Brarania");
@@ -548,8 +541,8 @@ namespace Welvidor.PluginService
                     MemoryStream qm = qpd.GetQmodelAsStream(hood.QpdServerID, parameters);
                     MagiComPartsUtils.SetGeometryForCustomObject(hood.Handle, qm, parameters);
 
-                    string m_XData = Serializer.Serialize(hood);
-                    AutoCADUtils.SetXData(hood.Handle, m_ApplicationName, "ExpData", m_XData);
+                    string expData = Serializer.Serialize(hood);
+                    AutoCADUtils.SetXData(hood.Handle, m_ApplicationName, "ExpData", expData);
 
                     tr.Commit();
                 }
@@ -571,7 +564,7 @@ namespace Welvidor.PluginService
                 return 0;
             }
 
-            Autodesk.AutoCAD.Geometry.Point3d pos = new Autodesk.AutoCAD.Geometry.Point3d(hood.Position.X, hood.Position.Y, hood.Position.Z);
+            Point3d pos = new Point3d(hood.Position.X, hood.Position.Y, hood.Position.Z);
             Vector3d dir = new Vector3d(hood.Direction.X, hood.Direction.Y, hood.Direction.Z);
 
             Matrix3d matrixMoveToAlign = Matrix3d.AlignCoordinateSystem(UCS.CoordinateSystem3d.Origin,
@@ -668,7 +661,7 @@ namespace Welvidor.PluginService
             {
                 return 0;
             }
-            Autodesk.AutoCAD.Geometry.Point3d pos = new Autodesk.AutoCAD.Geometry.Point3d(hood.Position.X, hood.Position.Y, hood.Position.Z);
+            Point3d pos = new Point3d(hood.Position.X, hood.Position.Y, hood.Position.Z);
 
             Matrix3d matrixMoveToAlign = Matrix3d.AlignCoordinateSystem(UCS.CoordinateSystem3d.Origin,
                                                                                                 UCS.CoordinateSystem3d.Xaxis,
@@ -842,7 +835,7 @@ namespace Welvidor.PluginService
             }
             catch (System.Exception ex)
             {
-                CustomException exception = new CustomException(ex.Message);
+                new CustomException(ex.Message);
             }
             
             // Reset the UCS you were on
