@@ -351,9 +351,9 @@ namespace Welvidor.PluginService
 					{
 						if (CurrentManufacturer == null || subNode.desc == CurrentManufacturer.Name)
 						{
-							foreach (var subNode2 in GetSubNodes(subNode, ProductSearch))
+							foreach (var databaseChild in GetSubNodes(subNode, ProductSearch))
 							{
-								ProductItem subCategoryOrFamily = LoadProductData(subNode2, ProductSearch, CurrentManufacturer);
+								ProductItem subCategoryOrFamily = LoadProductData(databaseChild, ProductSearch, CurrentManufacturer);
 
 								if (subCategoryOrFamily != null)
 									subNodes.Add(subCategoryOrFamily);
@@ -362,16 +362,16 @@ namespace Welvidor.PluginService
 					}
 					else
 					{
-						ProductItem item2 = LoadProductData(subNode, ProductSearch , CurrentManufacturer);
-						if (item2 != null)
+						ProductItem child = LoadProductData(subNode, ProductSearch , CurrentManufacturer);
+						if (child != null)
 						{
-							subNodes.Add(item2);
+							subNodes.Add(child);
 						}
 					}
 				}
 
 				// Remove empty product category or product class
-				if (!subNodes.GetDescendants(item2 => item2 is ProductCategory ? (item2 as ProductCategory).SubProductItems : null).Any(item2 => item2 is ProductFamily))
+				if (!subNodes.GetDescendants(descendant => descendant is ProductCategory ? (descendant as ProductCategory).SubProductItems : null).Any(descendant => descendant is ProductFamily))
 					return null;
 
 				// Reached only when some descendant is a ProductFamily; otherwise null was

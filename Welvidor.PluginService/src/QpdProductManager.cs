@@ -24,7 +24,7 @@ namespace Welvidor.PluginService
 		/// Shared by all instances and filled at most once; it is never cleared.
 		/// </summary>
 		private static List<ProductItem> cacheProducts = null;
-		private static object lockker = new object();
+		private static object cacheLock = new object();
 		private QdbServerProductRepository repo;
 		private string Manufacturer;
 		public QpdProductManager(string pManufacturer)
@@ -32,11 +32,11 @@ namespace Welvidor.PluginService
 			repo = new QdbServerProductRepository(InstallationInfo.GetInstance().GetDatabaseFilePath() + "\\");
 			// The manufacturers are listed before Products is read, so CurrentManufacturer is set
 			// before the tree is built.
-			var manus = repo.Manufacturers.ToList();
-			this.Manufacturer = pManufacturer;
-			SetCurrenManufacturer(repo, manus);
+			var manufacturers = repo.Manufacturers.ToList();
+			Manufacturer = pManufacturer;
+			SetCurrentManufacturer(repo, manufacturers);
 			// The lock keeps concurrent constructors from building the tree more than once.
-			lock (lockker)
+			lock (cacheLock)
 			{
 				if (cacheProducts == null)
 				{
@@ -45,11 +45,11 @@ namespace Welvidor.PluginService
 			}
 		}
 
-		private void SetCurrenManufacturer(QdbServerProductRepository repo, List<ProductManufacturer> manus)
+		private void SetCurrentManufacturer(QdbServerProductRepository repo, List<ProductManufacturer> manufacturers)
 		{
 			// An unknown or null name matches nothing, which leaves CurrentManufacturer null and
 			// the tree unfiltered.
-			repo.CurrentManufacturer = manus.Find((e) => e.Name == this.Manufacturer);
+			repo.CurrentManufacturer = manufacturers.Find((e) => e.Name == Manufacturer);
 		}
 
         #endregion Construction
