@@ -184,7 +184,7 @@ namespace Welvidor.PluginService
                                     for (int i = 0; i < tvs.Length && found; i++)
                                     {
                                         StringBuilder strTmp = new StringBuilder();
-                                        strTmp.AppendFormat("{0}:{1}=\"", StringName, ((int)(i + 1)).ToString());
+                                        strTmp.AppendFormat("{0}:{1}=\"", StringName, (i + 1).ToString());
 
                                         found = false;
                                         for (int j = 0; j < tvs.Length; j++)
@@ -238,7 +238,7 @@ namespace Welvidor.PluginService
 
                             AddRegAppTableRecord(t, doc.Database, AppName);
 
-                            ResultBuffer buf = new ResultBuffer(new TypedValue(1001, AppName));
+                            ResultBuffer buf = new ResultBuffer(new TypedValue((int)DxfCode.ExtendedDataRegAppName, AppName));
 
                             int splitLength = 255 - StringName.Length - 2 - 4;
                             int length = 1 + ((StringValue.Length % splitLength) == 0 ? StringValue.Length / splitLength : StringValue.Length / splitLength + 1);

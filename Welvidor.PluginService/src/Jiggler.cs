@@ -96,9 +96,9 @@ namespace Welvidor.PluginService
                 // Set a matrix to place the entity properly
                 if ((mJigglerAction != JigglerAction.JigglerActionBasePoint) && (!mRotationDone))
                 {
-                    Matrix3d mat1 = Matrix3d.Rotation(mRotationAngle, Vector3d.ZAxis.TransformBy(UCS), mDisplacementPoint);
+                    Matrix3d rotation = Matrix3d.Rotation(mRotationAngle, Vector3d.ZAxis.TransformBy(UCS), mDisplacementPoint);
 
-                    mat = mat1.PostMultiplyBy(mat);
+                    mat = rotation.PostMultiplyBy(mat);
                 }
 
                 if (worldGeometry != null)
@@ -465,9 +465,9 @@ namespace Welvidor.PluginService
 
             if ((mRotateFeature) && (!mRotationDone))
             {
-                Matrix3d mat1 = Matrix3d.Rotation(mRotationAngle, Vector3d.ZAxis.TransformBy(UCS), mDisplacementPoint);
+                Matrix3d rotation = Matrix3d.Rotation(mRotationAngle, Vector3d.ZAxis.TransformBy(UCS), mDisplacementPoint);
 
-                mat = mat1.PostMultiplyBy(mat);
+                mat = rotation.PostMultiplyBy(mat);
 
                 mRotationDone = true;
             }

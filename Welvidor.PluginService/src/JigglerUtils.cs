@@ -101,7 +101,7 @@ namespace Welvidor.PluginService
 
                                     tr.Commit();
 
-                                    // We are going to do on more cycle ... with an empty selecion so we can select sn anctier element.
+                                    // We are going to do one more cycle ... with an empty selection so we can select another element.
                                     bFirstRun = true;
                                 }
                             }

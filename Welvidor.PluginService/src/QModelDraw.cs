@@ -8,7 +8,7 @@ namespace Welvidor.PluginService
     public class QModelDraw
     {
 
-        public T CreatePNGFile<T>(ViewDirection viewD, C3dGeometry geometry, T result, string qpdParams, short widht, short height, bool showDimLines, short r = 255, short g = 255, short b = 255)
+        public T CreatePNGFile<T>(ViewDirection viewD, C3dGeometry geometry, T result, string qpdParams, short width, short height, bool showDimLines, short r = 255, short g = 255, short b = 255)
         {
             geometry.setQmodelParameterSetValues(qpdParams);
 
@@ -23,12 +23,12 @@ namespace Welvidor.PluginService
 
             bool success = true;
             if(typeof(T) == typeof(string))
-                success = geometry.drawPng((string)(object)result, widht, height);
+                success = geometry.drawPng((string)(object)result, width, height);
 
             if (typeof(T) == typeof(MemoryStream))
             {
                 MemoryStream stream = (MemoryStream)(object)result;
-                success = geometry.drawPng(ref stream, widht, height);
+                success = geometry.drawPng(ref stream, width, height);
             }
             else if (typeof(T) != typeof(MemoryStream) && typeof(T) != typeof(string))
                 throw new Exception("Drawing allowed only to filepath or memorystream");
@@ -51,25 +51,25 @@ namespace Welvidor.PluginService
             return filepath;
         }
 
-        private void setDirectionAndAdjustDimLines(C3dGeometry pg, ViewDirection viewD)
+        private void setDirectionAndAdjustDimLines(C3dGeometry geometry, ViewDirection viewD)
         {
             switch (viewD.direction)
             {
                 case eViewDirection.Top:
-                    pg.setViewAngle(0, 90);
-                    pg.rotateViewAngleHorizontal(-90);
+                    geometry.setViewAngle(0, 90);
+                    geometry.rotateViewAngleHorizontal(-90);
                     break;
                 case eViewDirection.Left:
-                    pg.setViewAngle(180.0f, 0.0f);
+                    geometry.setViewAngle(180.0f, 0.0f);
                     break;
                 case eViewDirection.Right:
-                    pg.setViewAngle(0.0f, 0.0f);
+                    geometry.setViewAngle(0.0f, 0.0f);
                     break;
                 case eViewDirection.Front:
-                    pg.setViewAngle(270, 0);
+                    geometry.setViewAngle(270, 0);
                     break;
                 case eViewDirection.TopLeft:
-                    pg.setViewAngle(225, 35);
+                    geometry.setViewAngle(225, 35);
                     break;
                 default:
                     break;
