@@ -16,8 +16,7 @@ namespace Welvidor.PluginService
             try
             {
                 ds.WriteObject(ms, t);
-                string jsonString = System.Text.UTF8Encoding.UTF8.GetString(ms.ToArray());
-                return jsonString;
+                return System.Text.UTF8Encoding.UTF8.GetString(ms.ToArray());
             }
             finally
             {

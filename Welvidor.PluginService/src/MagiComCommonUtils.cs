@@ -28,7 +28,7 @@ namespace Welvidor.PluginService
             try
             {
                 //When BelviLix drawing is saved, variable "/dwg/epjfilename" contains its name.
-                //When BelviLix drawing isn't saved and terminal is asked this variable, BelviLix will be laoded.
+                //When BelviLix drawing isn't saved and terminal is asked this variable, BelviLix will be loaded.
                 //It takes time so this call has to be made as late as possible.
                 if (string.IsNullOrEmpty(MagiComAttributeUtils.GetPartAttribute<string>("", "/dwg/epjfilename", ""))) return false;
             }
@@ -65,15 +65,15 @@ namespace Welvidor.PluginService
         {
             int nSystemsCount = MagiComAttributeUtils.GetPartAttribute<int>("", "Count(/Project/" + SystemName + "/System)", -1);
             if (nSystemsCount == -1) throw new ArgumentException("Wrong system name \"" + SystemName + "\"");
-            List<BelviLixSystem> _Systems = new List<BelviLixSystem>();
+            List<BelviLixSystem> systems = new List<BelviLixSystem>();
             for (int i = 0; i < nSystemsCount; i++)
-                _Systems.Add(new BelviLixSystem(
+                systems.Add(new BelviLixSystem(
                     MagiComAttributeUtils.GetPartAttribute<string>("", "/Project/" + SystemName + "/System[" + i + "]/ID"),
                     MagiComAttributeUtils.GetPartAttribute<string>("", "/Project/" + SystemName + "/System[" + i + "]/Name"),
                     (MagiDefines.EWA_SystemType)MagiComAttributeUtils.GetPartAttribute<int>("", "/Project/" + SystemName + "/System[" + i + "]/Type/ID"),
                     MagiComAttributeUtils.GetPartAttribute<string>("", "/Project/" + SystemName + "/System[" + i + "]/UserCode")
                 ));
-            return _Systems;
+            return systems;
         }
 
         public static List<BelviLixSystem> GetBelviLixSystems(string systemName, Func<BelviLixSystem, bool> predicate)

@@ -12,7 +12,7 @@ namespace Welvidor.PluginService
     {
         private static ILog Log = LogManager.GetLogger(typeof(MagiComProjectUtils));
 
-        public static void DisablePagiCADProjectFileAccessChecks()
+        public static void DisableBelviLixProjectFileAccessChecks()
         {
             MagiComAttributeUtils.SetPartAtt<int>("", "/dwg/flag/noPrjFileAccessCheck", 1);
         }

@@ -12,18 +12,14 @@ namespace Welvidor.PluginService
 
             try
             {
-                string tempString;
-
-                tempString = QpdServerID.Substring(QpdServerID.LastIndexOf(";") + 1);
-                ProductID = tempString;
+                ProductID = QpdServerID.Substring(QpdServerID.LastIndexOf(";") + 1);
 
                 QpdServerID = QpdServerID.Remove(QpdServerID.LastIndexOf(";"));
 
-                tempString = QpdServerID.Substring(QpdServerID.LastIndexOf(";") + 1);
-                FamilyID = tempString;
+                FamilyID = QpdServerID.Substring(QpdServerID.LastIndexOf(";") + 1);
 
             }
-            catch(Exception e)
+            catch(Exception)
             {
                 ProductID = "ERROR";
                 FamilyID = "ERROR";

@@ -17,7 +17,7 @@ namespace Welvidor.PluginService
 	public class QdpServerProductExporter : IProductExporter
 	{
 		/**
-		* @brief  Create a new instance of this exporter and mkae sure the Qdb-server is initialized.
+		* @brief  Create a new instance of this exporter and make sure the Qdb-server is initialized.
 		*         Qdb server is a file reader to c++ dll.
 		* @param   
 		* @return

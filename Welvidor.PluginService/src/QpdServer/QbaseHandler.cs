@@ -74,7 +74,7 @@ namespace Welvidor.PluginService.QpdServer
                 }
 
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
                 qbase.closeDatabase();
                 throw;
@@ -134,7 +134,7 @@ namespace Welvidor.PluginService.QpdServer
                 }
 
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
                 newDB.closeDatabase();
                 qbase.closeDatabase();
@@ -227,7 +227,7 @@ namespace Welvidor.PluginService.QpdServer
             {
                 File.Delete(databaseFilePath);
             }
-            catch (System.Exception e)
+            catch (System.Exception)
             {
                 return false;
             }
