@@ -171,7 +171,7 @@ namespace Welvidor.PluginService
 
                             var infoTextLocation = device.GetInfoTextLocation();
 
-                            //    // check the text alignment to make it readable (not upside down)
+                            // check the text alignment to make it readable (not upside down)
                             var angle = Vector3D.AngleBetween(device.Direction, new Vector3D(1, 0, 0));
                             if (angle > 90 || (Math.Abs(angle - 90) < 0.01 && device.Direction.Y < 0.01))
                             {
@@ -203,7 +203,7 @@ namespace Welvidor.PluginService
                         var infoTextLocation = light.GetInfoTextLocation();
 
 
-                        //    // check the text alignment to make it readable (not upside down)
+                        // check the text alignment to make it readable (not upside down)
                         var angle = Vector3D.AngleBetween(light.Direction, new Vector3D(1, 0, 0));
                         if (angle > 90 || (Math.Abs(angle - 90) < 0.01 && light.Direction.Y < 0.01))
                         {
@@ -899,7 +899,7 @@ namespace Welvidor.PluginService
 
 
 
-    	public void ExportQpdProductToBelvilix<T>(T obj, string product_database)
+    	public void ExportQpdProductToBelviLix<T>(T obj, string product_database)
             where T : IQpdProduct
     	{
     		m_HowManyDevicesHasBeenImported++; 
