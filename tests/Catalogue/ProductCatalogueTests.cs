@@ -1,5 +1,5 @@
 /*
- * Product catalogue (jobs 15 and 16): QpdProductManager and QdpServerProductExporter over the
+ * Product catalogue: QpdProductManager and QdpServerProductExporter over the
  * product-data server stand-in and the sample data copied beside the test assembly, called as the
  * services call them.
  */

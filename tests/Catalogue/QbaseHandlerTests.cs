@@ -1,5 +1,5 @@
 /*
- * Record database work (job 17): QbaseHandler copying an extract device's technical data between
+ * Record database work: QbaseHandler copying an extract device's technical data between
  * records and adding an exhaust-spigot variant to a temporary database, over a product database
  * written here with the record-database stand-in.
  */

@@ -1,5 +1,5 @@
 /*
- * Import settings kept in the registry (job 18): ImportInfo saves the heights, the user code and the
+ * Import settings kept in the registry: ImportInfo saves the heights, the user code and the
  * systems' titles, and restores them against the systems available then. The values the tests
  * write are put back as they were. The application's assembly is referenced under an alias, as its
  * Brarania.BelviLix namespace would hide the BelviLix namespace from code under Brarania.

@@ -1,6 +1,6 @@
 /*
  * The catalogue lists that the tabs' services build over the product-data server stand-in and the
- * sample data beside the test assembly (part 003).
+ * sample data beside the test assembly.
  */
 using System.Collections.Generic;
 using System.Linq;

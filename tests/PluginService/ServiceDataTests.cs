@@ -1,5 +1,5 @@
 /*
- * Part attributes read through MagiCom (part 007), over a small BelviLix object that
+ * Part attributes read through MagiCom, over a small BelviLix object that
  * keeps the attributes as text, handed to MagiCom in place of the host's running object.
  */
 using System;
