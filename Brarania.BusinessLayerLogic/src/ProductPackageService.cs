@@ -36,7 +36,7 @@ namespace Brarania.BusinessLayerLogic
 
             try
             {
-                m_Package.products = m_QpdServiceImpl.SelectQpdProductFromAutocad<QPDProduct>(new BraraniaSelializer<QPDProduct>(), backToMainThread);
+                m_Package.products = m_QpdServiceImpl.SelectQpdProductFromAutocad<QPDProduct>(new BraraniaSerializer<QPDProduct>(), backToMainThread);
 
                 Log.InfoFormat("ProductPackageService::SelectObjectFromCAD(): {0} objects selected from ACAD", m_Package.products.Count);
             }
@@ -54,7 +54,7 @@ namespace Brarania.BusinessLayerLogic
 
             try
             {
-                m_Package.products = m_QpdServiceImpl.ImportQpdProductsFromAutocad<QPDProduct>(new BraraniaSelializer<QPDProduct>(), backToMainThread);
+                m_Package.products = m_QpdServiceImpl.ImportQpdProductsFromAutocad<QPDProduct>(new BraraniaSerializer<QPDProduct>(), backToMainThread);
 
                 Log.InfoFormat("ProductPackageService::ImportObjectsFromCAD(): {0} objects imported from ACAD", m_Package.products.Count);
             }
@@ -74,7 +74,7 @@ namespace Brarania.BusinessLayerLogic
 
                 foreach(QPDProduct productQpd in package.products)
                 {
-                    BraraniaSelializer<QPDProduct> serializer = new BraraniaSelializer<QPDProduct>();
+                    BraraniaSerializer<QPDProduct> serializer = new BraraniaSerializer<QPDProduct>();
                     serializedObjects.Add(serializer.Serialize(productQpd));
                 }
 
@@ -114,7 +114,7 @@ namespace Brarania.BusinessLayerLogic
             {
                 using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
                 {
-                    BraraniaSelializer<QPDProduct> deserializer = new BraraniaSelializer<QPDProduct>();
+                    BraraniaSerializer<QPDProduct> deserializer = new BraraniaSerializer<QPDProduct>();
 
                     StreamReader stream = new StreamReader(fs);
                     System.Version ver = new System.Version(stream.ReadLine());

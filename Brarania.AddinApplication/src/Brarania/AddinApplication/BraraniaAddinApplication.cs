@@ -215,7 +215,7 @@ namespace Brarania.AddinApplication
 
             QpdService hoodService = new QpdService(new BraraniaBusinessLayerEntities.ErrorHandler(), "Brarania", "BelviLix plugin for Brarania", "BelviLix plugin for BraraniaTemps");
 
-            hoodService.CreateHole(new BraraniaBusinessLayerLogic.BraraniaSelializer<BraraniaBusinessLayerEntities.Hood>(), TaskScheduler.FromCurrentSynchronizationContext());
+            hoodService.CreateHole(new BraraniaBusinessLayerLogic.BraraniaSerializer<BraraniaBusinessLayerEntities.Hood>(), TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         [CommandMethod("Brarania_RemoveHoles")]
@@ -228,7 +228,7 @@ namespace Brarania.AddinApplication
             }
             if (updater.Check() > 0) return;
             QpdService hoodService = new QpdService(new BraraniaBusinessLayerEntities.ErrorHandler(), "Brarania", "BelviLix plugin for Brarania", "BelviLix plugin for BraraniaTemps");
-            hoodService.RemoveHoles(new BraraniaBusinessLayerLogic.BraraniaSelializer<BraraniaBusinessLayerEntities.Hood>(), TaskScheduler.FromCurrentSynchronizationContext());
+            hoodService.RemoveHoles(new BraraniaBusinessLayerLogic.BraraniaSerializer<BraraniaBusinessLayerEntities.Hood>(), TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         #endregion

@@ -872,7 +872,7 @@ namespace Brarania.Application.ViewModels
 
             if (m_CurrentDeviceSize != null)
             {
-                serv.QpdServiceImpl.ExportQpdProductToAutocad<DeviceInfo, DeviceInfo>(m_CurrentDeviceSize, new BraraniaSelializer<DeviceInfo>(), OldDeviceHandle);
+                serv.QpdServiceImpl.ExportQpdProductToAutocad<DeviceInfo, DeviceInfo>(m_CurrentDeviceSize, new BraraniaSerializer<DeviceInfo>(), OldDeviceHandle);
             }
 
             OldDeviceHandle = null;

@@ -515,7 +515,7 @@ namespace Brarania.Application.ViewModels
                 light.IsAdditionalText = IsAdditionalText;
                 lightServ.GetQAttribute(light);
                 lightServ.QpdServiceImpl.ExportQpdProductToAutocad(CurrentElectricProduct,
-                    new BraraniaSelializer<Light>(), OldDeviceHandle);
+                    new BraraniaSerializer<Light>(), OldDeviceHandle);
 
             }
             else if (dBox != null)
@@ -524,7 +524,7 @@ namespace Brarania.Application.ViewModels
                 dBox.Sign = SelectedSign;
                 distributionBoxServ.GetQAttribute(dBox);
                 distributionBoxServ.QpdServiceImpl.ExportQpdProductToAutocad(CurrentElectricProduct,
-                    new BraraniaSelializer<DistributionBox>(), OldDeviceHandle);
+                    new BraraniaSerializer<DistributionBox>(), OldDeviceHandle);
             }
 
             OldDeviceHandle = null;

@@ -611,7 +611,7 @@ namespace Brarania.Application.ViewModels
                 m_hoodBuildInfo.Hole4 = new Hole();
             }
             mCurrentHood.hoodBuildInfo = Utils.DeepClone<HoodBuildInfo>(hoodBuildInfo);
-            serv.QpdServiceImpl.ExportQpdProductToAutocad<Hood, Hood>(mCurrentHood, new BraraniaSelializer<Hood>(), this.OldDeviceHandle);
+            serv.QpdServiceImpl.ExportQpdProductToAutocad<Hood, Hood>(mCurrentHood, new BraraniaSerializer<Hood>(), this.OldDeviceHandle);
             m_hoodBuildInfo.Hole1 = new Hole();
             m_hoodBuildInfo.Hole2 = new Hole();
             m_hoodBuildInfo.Hole3 = new Hole();

@@ -200,7 +200,7 @@ namespace Brarania.Application.ViewModels
 
 				// The handle is passed as it stands and then cleared, so the next placement starts
 				// in Export mode.
-				serv.QpdServiceImpl.ExportQpdProductToAutocad(obstacle, new BraraniaSelializer<Obstacle>(), OldDeviceHandle);
+				serv.QpdServiceImpl.ExportQpdProductToAutocad(obstacle, new BraraniaSerializer<Obstacle>(), OldDeviceHandle);
 
 				OldDeviceHandle = null;
 			}

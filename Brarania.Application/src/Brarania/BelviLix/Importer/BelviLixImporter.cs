@@ -66,7 +66,7 @@ namespace Brarania.BelviLix.Importer
                 }
                 if (device == null)
                 {
-                    AutoCADUtils.SetXData(handle, ApplicationName, "ExpData", new BraraniaSelializer<QPDProduct>().Serialize(product));
+                    AutoCADUtils.SetXData(handle, ApplicationName, "ExpData", new BraraniaSerializer<QPDProduct>().Serialize(product));
                 }
             }
 

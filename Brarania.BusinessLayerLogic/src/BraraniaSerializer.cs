@@ -7,7 +7,7 @@ using System.IO;
 
 namespace Brarania.BusinessLayerLogic
 {
-	public class BraraniaSelializer<T> : ISerializer<T>
+	public class BraraniaSerializer<T> : ISerializer<T>
 	{
         private string object_type_before = "{\"ObjectType\":\"";
         private string object_type_after = "\"},";
