@@ -27,7 +27,7 @@ namespace Brarania.BusinessLayerLogic
 
         public List<DeviceInfo> GetAllDeviceFamilies(eAirSide airside)
         {
-            var devicesFamiliesList = QpdServiceImpl.GetAllOfType<DeviceInfo, ProductItem>(GetallDeviceQpdFamilies(airside), false, true);
+            var devicesFamiliesList = QpdServiceImpl.GetAllOfType<DeviceInfo, ProductItem>(GetAllDeviceQpdFamilies(airside), false, true);
             devicesFamiliesList.ForEach(item => item.Airside = airside);
 
             return devicesFamiliesList
@@ -59,7 +59,7 @@ namespace Brarania.BusinessLayerLogic
             return devicesSizesList;
         }
 
-        private List<ProductItem> GetallDeviceQpdFamilies(eAirSide airside)
+        private List<ProductItem> GetAllDeviceQpdFamilies(eAirSide airside)
         {
             QpdProductManager m_coreImpl = new QpdProductManager("Brarania");
             partClassId neededPartClassID = airside == eAirSide.SupplyAir ? partClassId.PCC_AIRTERMINALS : partClassId.PCC_EXHAUSTAIRTERMINALS;

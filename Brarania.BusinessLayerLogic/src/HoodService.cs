@@ -52,7 +52,7 @@ namespace Brarania.BusinessLayerLogic
             return res;
         }
 
-        public List<Material> GetlAllMaterials() 
+        public List<Material> GetAllMaterials() 
         {          
             return new List<Material>
                 {
@@ -61,7 +61,7 @@ namespace Brarania.BusinessLayerLogic
                 };
         }
 
-		public List<Material> GetlAllMaterialsForSides()
+		public List<Material> GetAllMaterialsForSides()
 		{
 			return new List<Material>
 			{
@@ -70,7 +70,7 @@ namespace Brarania.BusinessLayerLogic
 			};
 		}
 
-		public List<Material> GetlAllMaterialsForRoof()
+		public List<Material> GetAllMaterialsForRoof()
 		{
 			return new List<Material>
 			{
@@ -81,12 +81,12 @@ namespace Brarania.BusinessLayerLogic
 
 		public List<string> GetAllSystems()
         {
-            List<string> systames = new List<string>();
+            List<string> systems = new List<string>();
 
-            systames.Add("Test system 1");
-            systames.Add("Test system 2");
-            systames.Add("Test system 3");
-            return systames;
+            systems.Add("Test system 1");
+            systems.Add("Test system 2");
+            systems.Add("Test system 3");
+            return systems;
         }
     }
 }

@@ -587,17 +587,17 @@ namespace Brarania.Application.ViewModels
 
         public List<Material> GetAllMaterials()
         {
-            return serv != null ? serv.GetlAllMaterials() : new List<Material>();
+            return serv != null ? serv.GetAllMaterials() : new List<Material>();
         }
 
         public List<Material> GetAllMaterialsForSides()
         {
-            return serv != null ? serv.GetlAllMaterialsForSides() : new List<Material>();
+            return serv != null ? serv.GetAllMaterialsForSides() : new List<Material>();
         }
 
         public List<Material> GetAllMaterialsForRoof()
         {
-            return serv != null ? serv.GetlAllMaterialsForRoof() : new List<Material>();
+            return serv != null ? serv.GetAllMaterialsForRoof() : new List<Material>();
         }
 
         public void PlaceHoodInCad(object parameter)
