@@ -64,18 +64,16 @@ namespace Brarania.BusinessLayerLogic
             QpdProductManager m_coreImpl = new QpdProductManager("Brarania");
             partClassId neededPartClassID = airside == eAirSide.SupplyAir ? partClassId.PCC_AIRTERMINALS : partClassId.PCC_EXHAUSTAIRTERMINALS;
 
-            var items = m_coreImpl.GetProductFamilies
+            return m_coreImpl.GetProductFamilies
                                     (cat => (cat as ProductCategory).PartClassID == neededPartClassID,
                                         null).Where(product => !product.ID.Contains("Exhaust spigot *+*-*"))
                                     .ToList();
-            return items;
         }
 
         public List<ProductSize> GetAllQpdProductSizes(string pFamilyId)
         {
             QpdProductManager m_coreImpl = new QpdProductManager("Brarania");
-            var items = m_coreImpl.GetProductSizes(pFamilyId);
-            return items;
+            return m_coreImpl.GetProductSizes(pFamilyId);
         }
 
         public void GetQAttribute(DeviceInfo device, string desc)

@@ -28,9 +28,7 @@ namespace Brarania.BusinessLayerLogic
         public List<DistributionBox> GetAllDistributionBoxes()
         {
             var prodSizes = GetAllDistributionBoxSizes();
-            List<DistributionBox> boxesList = QpdServiceImpl.GetAllOfType<DistributionBox, ProductSize>(prodSizes, false, true);
-
-            return boxesList;          
+            return QpdServiceImpl.GetAllOfType<DistributionBox, ProductSize>(prodSizes, false, true);
         }
 
         public List<ProductSize> GetAllDistributionBoxSizes()

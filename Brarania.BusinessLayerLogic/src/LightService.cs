@@ -28,9 +28,7 @@ namespace Brarania.BusinessLayerLogic
         public List<Light> GetAllLights()
         {
             var prodSizes = GetAllLightProductSizes();
-            List<Light> lightsList = QpdServiceImpl.GetAllOfType<Light, ProductSize>(prodSizes, false, true);
-
-            return lightsList;
+            return QpdServiceImpl.GetAllOfType<Light, ProductSize>(prodSizes, false, true);
         }
 
         public List<ProductSize> GetAllLightProductSizes()
