@@ -40,7 +40,7 @@ namespace Brarania.BusinessLayerLogic
 
                 Log.InfoFormat("ProductPackageService::SelectObjectFromCAD(): {0} objects selected from ACAD", m_Package.products.Count);
             }
-            catch (System.Exception e)
+            catch (Exception e)
             {
                 m_ErrorHandler.AddError(e);
                 return null;
@@ -58,7 +58,7 @@ namespace Brarania.BusinessLayerLogic
 
                 Log.InfoFormat("ProductPackageService::ImportObjectsFromCAD(): {0} objects imported from ACAD", m_Package.products.Count);
             }
-            catch (System.Exception e)
+            catch (Exception e)
             {
                 m_ErrorHandler.AddError(e);
                 return null;
@@ -100,7 +100,7 @@ namespace Brarania.BusinessLayerLogic
                     Log.Info(String.Format("ProductPackageService::SaveToFile(): {0} objects saved to the file {1}", serializedObjects.Count, filePath));
                 }
             }
-            catch (System.Exception)
+            catch (Exception)
             {
                 m_ErrorHandler.AddError(new CustomException(String.Format("File cannot be saved to {0}", filePath)));
             }
@@ -117,7 +117,7 @@ namespace Brarania.BusinessLayerLogic
                     BraraniaSerializer<QPDProduct> deserializer = new BraraniaSerializer<QPDProduct>();
 
                     StreamReader stream = new StreamReader(fs);
-                    System.Version ver = new System.Version(stream.ReadLine());
+                    Version ver = new Version(stream.ReadLine());
                     if (Utils.GetApplicationVersion() < ver)
                     {
                         // This assembly is somehow older than ini file
@@ -137,7 +137,7 @@ namespace Brarania.BusinessLayerLogic
                     Log.Info(String.Format("ProductPackageService::GetPackageFromFile(): {0} objects loaded from the file {1}", package.products.Count, filePath));
                 }
             }
-            catch (System.Exception e)
+            catch (Exception e)
             {
                 m_ErrorHandler.AddError(e);
             }
