@@ -160,11 +160,11 @@ namespace BelviLix.PluginManager.PluginManagerLib
                         String filename = Path.GetFileName(fileUpdate.Name);
 
                         //Copy remote file to local file
-                        using (Stream ss = webClient.OpenRead(fileUpdate.URL))
+                        using (Stream source = webClient.OpenRead(fileUpdate.URL))
                         using (FileStream fs = File.Open(localfile, FileMode.Append))
                         {
-                            Utility.StreamCopy(ss, fs);
-                            ss.Close();
+                            Utility.StreamCopy(source, fs);
+                            source.Close();
                             fs.Flush();
                             fs.Close();
                         }
@@ -262,9 +262,9 @@ namespace BelviLix.PluginManager.PluginManagerLib
                             }
                         }
                     }
-                    catch (Exception e1)
+                    catch (Exception ex)
                     {
-                        this.LastError = e1.Message;
+                        this.LastError = ex.Message;
                     }
                 }
             }
@@ -273,8 +273,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
 
         public DateTime InstalledFileDate(string fileitem)
         {
-            DateTime dt;
-            dt = new DateTime();
+            DateTime dt = new DateTime();
 
             if (this.fileTable != null)
             {
@@ -330,14 +329,13 @@ namespace BelviLix.PluginManager.PluginManagerLib
                 this.fileTable = new Dictionary<string, FileItem>();
                 foreach (FileItem item in currentFiles)
                 {
-                    FileItem toadd = item;
-                    this.fileTable.Add(toadd.Name.ToLower(), toadd);
+                    this.fileTable.Add(item.Name.ToLower(), item);
                 }
 
                 //Check remote versions
-                IList<FileUpdate> papers = FileUpdateReader.ReadFileUpdates(this.RemoteUrl);
+                IList<FileUpdate> remoteUpdates = FileUpdateReader.ReadFileUpdates(this.RemoteUrl);
 
-                foreach (FileUpdate info in papers)
+                foreach (FileUpdate info in remoteUpdates)
                 {
                     bool compatibleWithApp = Path.GetExtension(info.Name).ToLower().Equals(".qpd");
 
@@ -418,9 +416,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
                 {
                     forprogram = "(BelviLix for Revit)";
                 }
-                ApplicationException allusersappdataexc =
-                    new ApplicationException(Properties.Resources.CanNotFindProductDatabasePath + forprogram);
-                throw allusersappdataexc;
+                throw new ApplicationException(Properties.Resources.CanNotFindProductDatabasePath + forprogram);
             }
         }
 
@@ -440,15 +436,14 @@ namespace BelviLix.PluginManager.PluginManagerLib
                 this.fileTable = new Dictionary<string, FileItem>();
                 foreach (FileItem item in currentFiles)
                 {
-                    FileItem toadd = item;
-                    this.fileTable.Add(toadd.Name.ToLower(), toadd);
+                    this.fileTable.Add(item.Name.ToLower(), item);
                 }
 
                 //Check remote updates
-                IList<FileUpdate> papers = FileUpdateReader.ReadFileUpdates(this.RemoteUrl);
+                IList<FileUpdate> remoteUpdates = FileUpdateReader.ReadFileUpdates(this.RemoteUrl);
 
                 //Check if need updates
-                foreach (FileUpdate info in papers)
+                foreach (FileUpdate info in remoteUpdates)
                 {
                     bool compatibleWithApp = Path.GetExtension(info.Name).ToLower().Equals(".mcs");
 
@@ -495,15 +490,13 @@ namespace BelviLix.PluginManager.PluginManagerLib
                             //Check if it is replacement for some old file
                             foreach (String repl in info.Replaces)
                             {
-                                String replLow = repl;
-
-                                if (this.fileTable.ContainsKey(replLow.ToLower()))
+                                if (this.fileTable.ContainsKey(repl.ToLower()))
                                 {
                                     if (this.FileReplacements.ContainsKey(nameonly) == false)
                                     {
                                         oldversionexists = true;
 
-                                        FileItem localFileItem = this.fileTable[replLow.ToLower()];
+                                        FileItem localFileItem = this.fileTable[repl.ToLower()];
                                         if (!localFileItem.UpdateMode.ToLower().Equals("no"))
                                         {
                                             this.FileReplacements.Add(nameonly, info);
@@ -530,9 +523,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
                 {
                     forprogram = "(BelviLix for Revit)";
                 }
-                ApplicationException allusersappdataexc =
-                    new ApplicationException(Properties.Resources.CanNotFindSymbolsPath + forprogram);
-                throw allusersappdataexc;
+                throw new ApplicationException(Properties.Resources.CanNotFindSymbolsPath + forprogram);
             }
         }
 
