@@ -45,7 +45,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
                 {
                     if (!installed.Contains(plugin.Id))
                     {
-                        if (CheckCompability(plugin) && DisciplineMatch(plugin.Disciplines))
+                        if (CheckCompatibility(plugin) && DisciplineMatch(plugin.Disciplines))
                         {
                             // plugins install that is replacing another plugins are all touching upgrades now
                             if (plugin.Replaces == null || plugin.Replaces.Count == 0)
@@ -70,7 +70,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
                     }
                     else if (installed.Contains(plugin.Id))
                     {
-                        if (CheckCompability(plugin) && DisciplineMatch(plugin.Disciplines))
+                        if (CheckCompatibility(plugin) && DisciplineMatch(plugin.Disciplines))
                         {
                             InstalledPlugins.Add(plugin);
                         }
@@ -95,7 +95,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
                 {
                     if (!installed.Contains(localization.Id))
                     {
-                        if (CheckLocaleCompability(localization) && DisciplineMatch(localization.Disciplines))
+                        if (CheckLocaleCompatibility(localization) && DisciplineMatch(localization.Disciplines))
                         {
                             // plugins install that is replacing another plugins are all touching upgrades now
                             if (localization.Replaces == null || localization.Replaces.Count == 0)
@@ -138,7 +138,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
             return result;
         }
 
-        bool CheckCompability(InstallPack plugin)
+        bool CheckCompatibility(InstallPack plugin)
         {
             bool cpuCompatible = false;
             bool versionCompatible = false;
@@ -199,7 +199,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
             return versionCompatible && cpuCompatible;
         }
 
-        bool CheckLocaleCompability(InstallPack localization)
+        bool CheckLocaleCompatibility(InstallPack localization)
         {
             bool retVal = false;
 
@@ -241,8 +241,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
         {
             IList<string> result = new List<string>();
 
-            RegistryKey local = Registry.LocalMachine;
-            RegistryKey uninstallKey = local.OpenSubKey(key);
+            RegistryKey uninstallKey = Registry.LocalMachine.OpenSubKey(key);
             foreach (string subKeyitem in uninstallKey.GetSubKeyNames())
             {
                 string subKey = subKeyitem.ToUpper();
@@ -318,7 +317,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
         bool VersionMatch(ProgramVersion version)
         {
             bool retVal = false;
-            int majorVersion = 0, minormajorVersion = 0;
+            int majorVersion = 0, minorVersion = 0;
 
             string stringMajorVersion, stringMinorVersion;
 
@@ -333,7 +332,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
                     stringMinorVersion = SelectedProgramVersion.Substring(index + 1);
                     stringMajorVersion = SelectedProgramVersion.Substring(0, index);
                     majorVersion = int.Parse(stringMajorVersion);
-                    minormajorVersion = int.Parse(stringMinorVersion);
+                    minorVersion = int.Parse(stringMinorVersion);
                 }
                 else
                 {
@@ -363,7 +362,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
                     int numMajor = int.Parse(stringMajorVersion);
                     int numMinor = int.Parse(stringMinorVersion);
 
-                    if (numMajor == majorVersion && numMinor <= minormajorVersion)
+                    if (numMajor == majorVersion && numMinor <= minorVersion)
                     {
                         retVal = true;
                     }
@@ -391,7 +390,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
                     int numMajor = int.Parse(stringMajorVersion);
                     int numMinor = int.Parse(stringMinorVersion);
 
-                    if (numMajor == majorVersion && numMinor < minormajorVersion)
+                    if (numMajor == majorVersion && numMinor < minorVersion)
                     {
                         retVal = false;
                     }
