@@ -80,7 +80,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
             else
                 plugin.Id = null;
 
-            var replacestring = new List<string>();
+            var replaceIds = new List<string>();
             foreach (var id in plugin.Replaces)
             {
                 prodId = id.ToUpper().Trim();
@@ -88,10 +88,10 @@ namespace BelviLix.PluginManager.PluginManagerLib
                     prodId = "{" + prodId + "}";
 
                 if (prodId.Length == 38)
-                    replacestring.Add(prodId);
+                    replaceIds.Add(prodId);
             }
 
-            plugin.Replaces = replacestring;
+            plugin.Replaces = replaceIds;
 
             return plugin;
         }

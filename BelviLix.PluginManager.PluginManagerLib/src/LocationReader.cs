@@ -28,17 +28,14 @@ namespace BelviLix.PluginManager.PluginManagerLib
 
             locations = new List<Location>();
 
-            RegistryKey rk = Registry.LocalMachine;
-            RegistryKey rkk;
-
-            rkk = rk.OpenSubKey("SOFTWARE\\Welvidor Oy\\Plugin Manager");
+            RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Welvidor Oy\\Plugin Manager");
 
             string locationUrl = null;
-            if (rkk != null)
+            if (key != null)
             {
-                locationUrl = (string)rkk.GetValue("LocationListURL", "http://updates.example/product/updatelocations/updatelocations.xml");
+                locationUrl = (string)key.GetValue("LocationListURL", "http://updates.example/product/updatelocations/updatelocations.xml");
 
-                rkk.Close();
+                key.Close();
             }
             if (locationUrl == null)
                 locationUrl = "http://updates.example/product/updatelocations/updatelocations.xml";
@@ -89,15 +86,15 @@ namespace BelviLix.PluginManager.PluginManagerLib
                 {
                     while (reader.ReadToFollowing("Location"))
                     {
-                        var sub1 = reader.ReadSubtree();
-                        if (sub1.ReadToFollowing("Name"))
+                        var subtree = reader.ReadSubtree();
+                        if (subtree.ReadToFollowing("Name"))
                         {
                             var loc = new Location();
-                            loc.Name = sub1.ReadElementContentAsString().Trim();
-                            loc.ListURLs = ReadProgramUpdateLists(sub1);
+                            loc.Name = subtree.ReadElementContentAsString().Trim();
+                            loc.ListURLs = ReadProgramUpdateLists(subtree);
                             locations.Add(loc);
                         }
-                        sub1.Close();
+                        subtree.Close();
                     }
                 }
                 reader.Close();
@@ -116,18 +113,18 @@ namespace BelviLix.PluginManager.PluginManagerLib
             Dictionary<string, string> list = new Dictionary<string, string>();
             while (reader.ReadToFollowing("Program"))
             {
-                XmlReader sub1 = reader.ReadSubtree();
-                if (sub1.ReadToDescendant("ProgramName"))
+                XmlReader subtree = reader.ReadSubtree();
+                if (subtree.ReadToDescendant("ProgramName"))
                 {
-                    string programname = sub1.ReadElementContentAsString().Trim();
+                    string programname = subtree.ReadElementContentAsString().Trim();
                     if (programname.Equals(Program))
                     {
-                        list = ReadUpdateLists(sub1);
-                        sub1.Close();
+                        list = ReadUpdateLists(subtree);
+                        subtree.Close();
                         break;
                     }
                 }
-                sub1.Close();
+                subtree.Close();
             }
             return list;
         }

@@ -16,14 +16,13 @@ namespace BelviLix.PluginManager.PluginManagerLib
             else
                 registryPath = @"SOFTWARE\Welvidor Oy\BelviLix-RS\" + mcrevVersionYear;
 
-            RegistryKey rk = Registry.LocalMachine;
-            RegistryKey rkk = rk.OpenSubKey(registryPath);
-            if (rkk != null)
+            RegistryKey key = Registry.LocalMachine.OpenSubKey(registryPath);
+            if (key != null)
             {
-                version = (string) rkk.GetValue("CurrentVersion");
+                version = (string) key.GetValue("CurrentVersion");
                 if (version == null)
                     version = string.Empty;
-                rkk.Close();
+                key.Close();
             }
 
             return version;
