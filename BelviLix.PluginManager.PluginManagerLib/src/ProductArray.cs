@@ -2,13 +2,13 @@ namespace BelviLix.PluginManager.PluginManagerLib
 {
     public class ProductArray
     {
-        private FileUpdate[] products_Renamed;
+        private FileUpdate[] _products;
 
 
         public FileUpdate[] products
         {
-            set { products_Renamed = value; }
-            get { return products_Renamed; }
+            set { _products = value; }
+            get { return _products; }
         }
     }
 }

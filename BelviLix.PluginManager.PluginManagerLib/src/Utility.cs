@@ -49,7 +49,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
             int indx = 0;
             char[] urlArray = url.ToCharArray();
             char[] resultArray = new char[url.Length];
-            while ((indx < url.Length))
+            while (indx < url.Length)
             {
                 if (urlArray[indx] == '%')
                 {
@@ -90,8 +90,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
         /// <returns></returns>
         public static String[] GetFiles(String path, String searchPattern)
         {
-            String[] result = Directory.GetFiles(path, searchPattern, SearchOption.AllDirectories);
-            return result;
+            return Directory.GetFiles(path, searchPattern, SearchOption.AllDirectories);
         }
 
         /// <summary>
@@ -127,7 +126,7 @@ namespace BelviLix.PluginManager.PluginManagerLib
         private static int HexCharToInt32(char hex)
         {
             int ret = -1;
-            int v = (int)hex;
+            int v = hex;
             if (v >= 48 && v <= 57)
                 ret = v - 48;
             if (v >= 97 && v <= 102)

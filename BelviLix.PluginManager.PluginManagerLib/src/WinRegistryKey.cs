@@ -28,10 +28,10 @@ namespace BelviLix.PluginManager.PluginManagerLib
                             {
                                 childKeys.Add(childKey);
 
-                                var childKeys2 = GetSubKeys(childKey);
-                                if (childKeys2 != null)
+                                var descendantKeys = GetSubKeys(childKey);
+                                if (descendantKeys != null)
                                 {
-                                    childKeys.AddRange(childKeys2);
+                                    childKeys.AddRange(descendantKeys);
                                 }
                             }
                         }
